@@ -1,0 +1,30 @@
+using WelmeVex.Components.Managers;
+using UnityEngine;
+
+namespace WelmeVex.Components.Audio
+{
+    public class UISounds : SoundMaker
+    {
+        static int[] EventTypes = {
+            (int)EventType.ButtonPressed
+        };
+
+        public AudioClip Button;
+
+        public override void SubscribeEvents()
+        {
+            EventManager.Global.Subscribe(this, EventTypes);
+        }
+        
+        public override void OnEvent(int eventName, object data)
+        {
+            switch (eventName)
+            {
+                case (int)EventType.ButtonPressed:
+                    Play(Button, SoundMakerOptions.UI);
+                    break;
+            }
+        }
+
+    }
+}

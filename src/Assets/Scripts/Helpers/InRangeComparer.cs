@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace WelmeVex.Helpers
+{
+	public class InRangeComparer : IComparer<Vector2>
+	{
+		public int Compare(Vector2 a, Vector2 b)
+		{
+			if (a.x > b.x)
+			{
+				return 1;
+			}
+			else if (a.x == b.x)
+			{
+				return a.y < b.y ? 1 : -1;
+			}
+			else
+			{
+				return -1;
+			}
+		}
+	}
+}

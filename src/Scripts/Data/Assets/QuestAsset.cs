@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace WelmeVex.Data.Assets
+{
+    public class QuestAsset : ScriptableObject
+    {
+        public int Level;
+        public Quest[] Quests;
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace WelmeVex.Data.Assets
+{
+    [System.Serializable]
+    public class ShaderProperties
+    {
+        public string Name;
+        public List<string> Properties;
+    }
+}
