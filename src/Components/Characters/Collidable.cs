@@ -1,7 +1,6 @@
 using UnityEngine;
 using WelmeVex.Components.Managers;
 using WelmeVex.Helpers.Enums;
-using WelmeVex.Components.Particles;
 using WelmeVex.Components.World;
 
 namespace WelmeVex.Components.Characters

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using WelmeVex;
 using WelmeVex.Components.Managers;
-using WelmeVex.Helpers.Constants;
 using UnityEngine;
 
 namespace WelmeVex.Components

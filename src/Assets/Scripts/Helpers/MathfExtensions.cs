@@ -136,7 +136,7 @@ public static class MathfExtensions
             Mathf.Max(target, current - step);
     }
 
-    public static float Normalize(float value)
+    public static float Normalize(this float value)
     {
         return (value > 0f ? 1f : (value < 0f ? -1f : 0f));
     }

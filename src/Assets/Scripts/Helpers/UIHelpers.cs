@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using WelmeVex.Systems;
-using WelmeVex.Model;
 
 namespace WelmeVex.Helpers {
 public static class UIHelper {

@@ -4,7 +4,6 @@ using WelmeVex.Components.Animators;
 using WelmeVex.Components.Audio;
 using WelmeVex.Components.Characters.Config;
 using WelmeVex.Components.Managers;
-using WelmeVex.Components.ParticleSystems.Controls;
 using WelmeVex.Components.World;
 using WelmeVex.Components.World.Config;
 using WelmeVex.Helpers;

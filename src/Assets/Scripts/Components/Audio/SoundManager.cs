@@ -1,4 +1,5 @@
 using WelmeVex.Components.Managers;
+using WelmeVex.Helpers.Enums;
 using UnityEngine;
 using UnityEngine.Audio;
 

@@ -3,8 +3,9 @@ using System.Collections;
 using System.IO;
 using System.Text;
 using WelmeVex.Components.Managers;
+using WelmeVex.Helpers.Enums;
 using WelmeVex.Factory;
-using WelmeVex.Helpers.Constants;
+using Wait = WelmeVex.Helpers.Constants.Wait;
 using UnityEngine;
 
 namespace WelmeVex.Components.Cameras

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using WelmeVex.Components.Managers;
+using WelmeVex.Helpers.Enums;
 using UnityEngine;
 
 namespace WelmeVex.Components.Cameras

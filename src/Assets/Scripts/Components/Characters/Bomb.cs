@@ -4,6 +4,7 @@ using UnityEngine.Audio;
 
 using WelmeVex.Components.Audio;
 using WelmeVex.Components.Managers;
+using WelmeVex.Helpers.Enums;
 using WelmeVex.Components.Pooling;
 
 namespace WelmeVex.Components.Characters

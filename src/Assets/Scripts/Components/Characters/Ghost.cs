@@ -3,7 +3,6 @@ namespace WelmeVex.Components.Characters {
   using WelmeVex.Components.Managers;
   using WelmeVex.Components.Pooling;
   using WelmeVex.Components.UI; 
-  using WelmeVex.Components.Projectiles;
   using WelmeVex.Components.World;
   using WelmeVex.Data;
   using WelmeVex.Factory;

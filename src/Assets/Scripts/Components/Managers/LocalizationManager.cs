@@ -2,6 +2,7 @@ using System;
 using WelmeVex.Data.Assets;
 using WelmeVex.Helpers;
 using WelmeVex.Components.Managers;
+using WelmeVex.Helpers.Enums;
 
 namespace WelmeVex.Components.Managers
 {
@@ -17,7 +18,7 @@ namespace WelmeVex.Components.Managers
 		
 		protected override void Start()
 		{
-			if (CurrentLocalization.LocalizationId != LocalizationId.English)
+			if (CurrentLocalization.LocalizationId != Languages.English)
 				EventManager.Global.Fire(Events.LocaleChanged, CurrentLocalization);
 			
 			base.Start();

@@ -444,7 +444,7 @@ namespace WelmeVex.Components.Managers
 		
 		protected string Numerize(int amount, string text)
 		{
-			if (LocalizationManager.Instance.CurrentLocalization.LocalizationId == LocalizationId.English)
+			if (LocalizationManager.Instance.CurrentLocalization.LocalizationId == Languages.English)
 			{
 				if (amount == 1)
 				{
@@ -461,7 +461,7 @@ namespace WelmeVex.Components.Managers
 		
 		protected string Pluralize(int amount, string text)
 		{
-			if (amount > 1 && LocalizationManager.Instance.CurrentLocalization.LocalizationId == LocalizationId.English && text != LocalizationManager.Instance.CurrentLocalization.Fish && !text.EndsWith(Plural, System.StringComparison.OrdinalIgnoreCase))
+			if (amount > 1 && LocalizationManager.Instance.CurrentLocalization.LocalizationId == Languages.English && text != LocalizationManager.Instance.CurrentLocalization.Fish && !text.EndsWith(Plural, System.StringComparison.OrdinalIgnoreCase))
 				return text + Plural;
 				
 			return text;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi.SavedGame;
 using WelmeVex.Data;
 using WelmeVex.Helpers;
 using UnityEngine;

@@ -7,7 +7,7 @@ namespace WelmeVex.Components.World {
     using Characters;
     using Managers;
     using Factory;
-    using Helpers.Constants;
+    using Wait = Helpers.Constants.Wait;
     using Pooling;
     using Helpers;
 

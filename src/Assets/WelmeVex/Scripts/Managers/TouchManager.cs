@@ -3,13 +3,10 @@
 
 using WelmeVex.Components;
 using WelmeVex.Components.Managers;
-using WelmeVex.Components.PropertySetters;
-using WelmeVex.Components.Utilities;
 using WelmeVex.Data.EventData.Gesture;
 using WelmeVex.Gestures;
 using WelmeVex.Helpers;
 using WelmeVex.Helpers.Enums;
-using WelmeVex.Helpers.Constants;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -150,7 +147,7 @@ namespace WelmeVex.Managers
                 this.blockState = UIHelper.UIObjectsAtScreenPosition(position).QAny(u => u.gameObject.CompareTag("UIBlock")) ? BlockState.Blocking : BlockState.Unblocked;
             }
 
-            return this.blockState == BlockState.Blocking ? true : false;
+            return this.blockState == BlockState.Unblocked ? true : false;
         }
         #endregion
     }

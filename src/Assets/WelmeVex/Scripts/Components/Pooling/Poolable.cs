@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 
 using WelmeVex.Helpers.Enums;
-using WelmeVex.Helpers.Constants;
 
 using UnityEngine;
 

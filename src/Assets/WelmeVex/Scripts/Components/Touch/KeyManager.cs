@@ -1,6 +1,7 @@
 #region Using Directives
 
 using WelmeVex.Components.Managers;
+using WelmeVex.Helpers.Enums;
 
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using WelmeVex.Components.Audio;
 using WelmeVex.Components.Managers;
+using WelmeVex.Helpers.Enums;
 using WelmeVex.Data.Assets;
-using WelmeVex.Helpers.Constants;
 
 using UnityEngine;
 using UnityEngine.EventSystems;

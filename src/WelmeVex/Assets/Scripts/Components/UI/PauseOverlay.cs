@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using WelmeVex.Components.Characters;
-using WelmeVex.Components.Modes;
 using WelmeVex.Components.Managers;
 using WelmeVex.Components.World;
 using WelmeVex.Helpers;

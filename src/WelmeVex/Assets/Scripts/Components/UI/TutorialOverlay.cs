@@ -8,7 +8,7 @@ using WelmeVex.Components.Managers;
 using WelmeVex.Components.World;
 using WelmeVex.Components.World.Config;
 using WelmeVex.Helpers;
-using WelmeVex.Helpers.Constants;
+using Wait = WelmeVex.Helpers.Constants.Wait;
 using WelmeVex.Helpers.Enums;
 using EventType = WelmeVex.Helpers.Enums.EventType;
 

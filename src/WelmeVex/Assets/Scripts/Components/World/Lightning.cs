@@ -7,7 +7,7 @@ using WelmeVex.Components.Audio;
 using WelmeVex.Components.Pooling;
 using WelmeVex.Factory;
 using WelmeVex.Helpers;
-using WelmeVex.Helpers.Constants;
+using Wait = WelmeVex.Helpers.Constants.Wait;
 using WelmeVex.Helpers.Enums;
 
 namespace WelmeVex.Components.World

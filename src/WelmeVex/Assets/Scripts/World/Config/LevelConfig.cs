@@ -1,11 +1,9 @@
 using UnityEngine;
 using WelmeVex.Components.Characters;
 using WelmeVex.Components.Managers;
-using WelmeVex.Components.Objects;
 using WelmeVex.Components.Pooling;
 using WelmeVex.Components.World;
 using WelmeVex.Components.World.Config;
-using WelmeVex.Components.Serialization;
 using WelmeVex.Factory;
 using WelmeVex.Helpers;
 using WelmeVex.Helpers.Enums;

@@ -1,0 +1,8 @@
+namespace WelmeVex.Components.Animators
+{
+    public interface IRunnable
+    {
+        bool IsRunning { get; }
+        bool IsExpired { get; }
+    }
+}
