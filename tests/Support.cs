@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using WelmeVex.Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WelmeVex.Tests
+{
+    /// <summary>
+    /// Starts the game as the host does, on a new data folder, and keeps what it prints.
+    /// </summary>
+    public class Play
+    {
+        public readonly List<string> Lines = new List<string>();
+        public readonly Game Game;
+        public readonly string Data;
+
+        public Play(string prefs = null, string data = null, params string[] script)
+        {
+            Data = data ?? NewFolder();
+            if (prefs != null) File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), prefs);
+            Game = Game.Start(new Options { DataFolder = Data }, Lines.Add);
+            Game.Script = InputScript.Parse(script);
+        }
+
+        /// <summary>Saved progress with every tutorial done.</summary>
+        public const string TutorialsDone = "{\"Ints\":{\"WaveTutorialComplete\":1,\"RiseTutorialComplete\":1,\"DiveTutorialComplete\":1}}";
+
+        public static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "welmevex-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        public Play Run(float seconds)
+        {
+            Game.Run(seconds);
+            return this;
+        }
+
+        public bool Printed(string text) => Lines.Exists(line => line.Contains(text));
+    }
+
+    /// <summary>
+    /// A bare engine with the game's static state reset, for tests of single parts.
+    /// </summary>
+    public static class Bare
+    {
+        public static void Reset()
+        {
+            Engine.Reset();
+            Game.ResetStatics();
+            Application.persistentDataPath = Play.NewFolder();
+        }
+
+        public static T Add<T>(string name, Action<T> set = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            set?.Invoke(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        public static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++) Engine.Frame(Game.FrameTime);
+        }
+    }
+}
