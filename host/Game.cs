@@ -12,6 +12,7 @@ using WelmeVex.Components.Managers;
 using WelmeVex.Components.Pooling;
 using WelmeVex.Components.UI;
 using WelmeVex.Components.World;
+using WelmeVex.Components.World.Config;
 using WelmeVex.Helpers;
 
 namespace WelmeVex.Host
@@ -31,6 +32,7 @@ namespace WelmeVex.Host
         readonly List<KeyCode> releases = new List<KeyCode>();
         int nextLine;
         float nextStatus = 1f;
+        float reportRaftAt = -1f;
 
         public List<InputScript.Line> Script = new List<InputScript.Line>();
         public GameScene Scene { get; private set; }
@@ -95,6 +97,11 @@ namespace WelmeVex.Host
                 Engine.Frame(FrameTime);
                 UpdateTouches();
                 WatchSpawns();
+                if (reportRaftAt > 0f && Time.unscaledTime >= reportRaftAt - 1e-4f && Scene != null)
+                {
+                    reportRaftAt = -1f;
+                    Print($"raft angle {Scene.Raft.BodyAngle:F0} y {Scene.Raft.transform.localPosition.y:F1}{(Scene.Raft.IsFloating ? " floating" : "")}{(Scene.Raft.Jump ? " holding" : "")}");
+                }
                 if (Time.unscaledTime >= nextStatus - 1e-4f)
                 {
                     nextStatus += 1f;
@@ -123,6 +130,7 @@ namespace WelmeVex.Host
             {
                 var line = Script[nextLine++];
                 Print("input " + line.Text);
+                reportRaftAt = Time.unscaledTime + 0.2f;
                 switch (line.Action)
                 {
                     case "down": Input.SetMouseButton(0, true); break;
@@ -176,6 +184,7 @@ namespace WelmeVex.Host
         static readonly string[] Spawned = { Prefabs.Bomb, Prefabs.Iceberg, Prefabs.Pentapus, Prefabs.Stingray, Prefabs.Fish, Prefabs.Bird, "shark" };
         static readonly string[] Scenery = { Prefabs.Mountain, Prefabs.BackMountain, Prefabs.Island, Prefabs.Cloud };
         readonly HashSet<KeyedPoolable> onScreen = new HashSet<KeyedPoolable>();
+        readonly HashSet<WaveData> waves = new HashSet<WaveData>();
 
         // Hazards and collectables as they come into play.
         void WatchSpawns()
@@ -188,6 +197,12 @@ namespace WelmeVex.Host
                 if (onScreen.Add(poolable)) Print($"spawn {poolable.UniqueKey} at {poolable.transform.position}");
             }
             onScreen.IntersectWith(active);
+            if (WaveManager.Instance == null) return;
+            foreach (var wave in WaveManager.Instance.GetWaves())
+            {
+                if (waves.Add(wave)) Print($"wave {wave.WaveType} width {wave.WaveDimension.x:F0} height {wave.WaveDimension.y:F0} spacing {wave.Spacing:F0}");
+            }
+            waves.IntersectWith(WaveManager.Instance.GetWaves());
         }
 
         void OnTextChanged(Component text, string value)
@@ -217,12 +232,12 @@ namespace WelmeVex.Host
             var counts = new SortedDictionary<string, int>();
             foreach (var poolable in UnityEngine.Object.FindObjectsOfType<KeyedPoolable>())
             {
-                if (Array.IndexOf(Scenery, poolable.UniqueKey) >= 0 && !poolable.Pooled) counts[poolable.UniqueKey] = counts.TryGetValue(poolable.UniqueKey, out int n) ? n + 1 : 1;
+                if (Array.IndexOf(Scenery, poolable.UniqueKey) >= 0) counts[poolable.UniqueKey] = counts.TryGetValue(poolable.UniqueKey, out int n) ? n + 1 : 1;
             }
             Print($"status scale {Time.timeScale:F2} | {world.GameState} {raft.CharacterState} | distance {Scene.DistanceText.text} speed {world.CharacterVelocity:F1} | " +
                   $"raft y {raft.transform.localPosition.y:F1} angle {raft.BodyAngle:F0}{(raft.IsFloating ? " floating" : "")} | score {(int)GameLayer.Instance.Score} | " +
                   $"theme {ThemeManager.Instance.SharedTheme.Name} | music {Music} lowpass {lowpass:F0} world {volume:F0}dB | camera y {camera.transform.position.y:F1} fov {camera.fieldOfView:F1} | " +
-                  $"{onScreen.Count} in play, scenery {string.Join(" ", counts.Select(c => $"{c.Key} {c.Value}"))}");
+                  $"ocean flow {WaveManager.Instance.Ocean.FlowOffset.x:F0} | {onScreen.Count} in play | scenery {string.Join(" ", counts.Select(c => $"{c.Key} {c.Value}"))}");
         }
     }
 }

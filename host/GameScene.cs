@@ -330,7 +330,7 @@ namespace WelmeVex.Host
                 w.Particles = Particles(go);
                 w.MaxVelocityPosition = new Vector3(-130f, -25f, -50f);
                 w.MinVelocityPosition = new Vector3(-20f, -10f, -50f);
-                w.SwimVelocity = 30f; w.MaxVelocity = 60f; w.MinVelocity = 24f;
+                w.SwimVelocity = 30f; w.MaxVelocity = 60f; w.MinVelocity = 22f;
                 w.Animator = animator;
                 w.SplashParticleKey = Prefabs.Splash; w.RippleParticleKey = Prefabs.Ripple;
                 w.SplashParticleOffset = new Vector3(10f, 10f, 0f); w.RippleParticleOffset = new Vector3(15f, 10f, 0f);
@@ -380,8 +380,8 @@ namespace WelmeVex.Host
             go.transform.localScale = new Vector3(6f, 1f, 3f);
             go.transform.localPosition = new Vector3(0f, -300f, -50f);
             var body = Child("Body", go.transform);
-            var sailor = Child("Sailor", body.transform, new Vector3(0f, 2f, 0f));
-            var model = Child("RaftModel", body.transform);
+            var sailor = Child("GhostSailor", body.transform, new Vector3(0f, 2f, 0f));
+            var model = Child("GhostRaftModel", body.transform);
             var floatable = Set(go.AddComponent<Floatable>(), f =>
             {
                 Configure(f, body, settings.GhostVelocity);

@@ -82,19 +82,19 @@ namespace WelmeVex.Host
             c.MaxDifficultyDistance = 10000f;
             c.FishMinInterval = 5f; c.FishMaxInterval = 9f; c.FishIntervalFactor = 0.8f; c.MinFish = 2f; c.MaxFish = 5f;
             c.BirdMinInterval = 6f; c.BirdMaxInterval = 10f; c.BirdIntervalFactor = 0.8f; c.MinBirds = 1f; c.MaxBirds = 4f;
-            c.BombMinDistance = 600f; c.BombMinInterval = 6f; c.BombMaxInterval = 10f; c.BombIntervalFactor = 0.6f; c.BombRetryInterval = 2f;
-            c.MinSharkDistance = 1000f; c.SharkMinInterval = 8f; c.SharkMaxInterval = 14f; c.SharkIntervalFactor = 0.6f; c.SharkRetryInterval = 2f;
+            c.BombMinDistance = 300f; c.BombMinInterval = 6f; c.BombMaxInterval = 10f; c.BombIntervalFactor = 0.6f; c.BombRetryInterval = 2f;
+            c.MinSharkDistance = 500f; c.SharkMinInterval = 8f; c.SharkMaxInterval = 14f; c.SharkIntervalFactor = 0.6f; c.SharkRetryInterval = 2f;
             c.MinPentapusWaveHeight = 12f; c.PentapusWaveOffset = new Vector3(0f, 2f, 0f);
-            c.MinPentapusDistance = 1800f; c.PentapusMinInterval = 10f; c.PentapusMaxInterval = 16f; c.PentapusIntervalFactor = 0.6f; c.PentapusRetryInterval = 2f;
-            c.MinMantarayDistance = 2200f; c.MantarayMinInterval = 10f; c.MantarayMaxInterval = 16f; c.MantarayIntervalFactor = 0.6f; c.MantarayRetryInterval = 2f;
-            c.MinIcebergDistance = 1400f; c.IcebergMinWaveHeight = 10f;
+            c.MinPentapusDistance = 900f; c.PentapusMinInterval = 10f; c.PentapusMaxInterval = 16f; c.PentapusIntervalFactor = 0.6f; c.PentapusRetryInterval = 2f;
+            c.MinMantarayDistance = 1100f; c.MantarayMinInterval = 10f; c.MantarayMaxInterval = 16f; c.MantarayIntervalFactor = 0.6f; c.MantarayRetryInterval = 2f;
+            c.MinIcebergDistance = 700f; c.IcebergMinWaveHeight = 10f;
             c.IcebergMinHeightFactor = 0.6f; c.IcebergMaxHeightFactor = 1.2f; c.IcebergMinWidthFactor = 0.8f; c.IcebergMaxWidthFactor = 1.4f;
             c.IcebergMaxHeight = 30f; c.IcebergMaxWidth = 40f;
             c.IcebergMinInterval = 10f; c.IcebergMaxInterval = 16f; c.IcebergIntervalFactor = 0.6f;
             c.IcebergHeightFactor = 1.3f; c.IcebergWidthFactor = 1.2f; c.IcebergRetryInterval = 2f;
             c.IcebergMinOffsetFactor = 0.6f; c.IcebergMaxOffsetFactor = 1f; c.IcebergOffsetDifficultyFactor = 1.2f;
             c.WaveSpacingFactor = 0.7f; c.WaveWidthFactor = 1.1f; c.WaveHeightFactor = 1.3f; c.WaveProfileFactor = 1f;
-            c.WhaleMinVelocityFactor = 1.5f;
+            c.WhaleMinVelocityFactor = 1.3f;
         });
 
         public readonly List<WaveConfig> Waves = new List<WaveConfig>
