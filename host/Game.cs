@@ -237,7 +237,7 @@ namespace WelmeVex.Host
             Print($"status scale {Time.timeScale:F2} | {world.GameState} {raft.CharacterState} | distance {Scene.DistanceText.text} speed {world.CharacterVelocity:F1} | " +
                   $"raft y {raft.transform.localPosition.y:F1} angle {raft.BodyAngle:F0}{(raft.IsFloating ? " floating" : "")} | score {(int)GameLayer.Instance.Score} | " +
                   $"theme {ThemeManager.Instance.SharedTheme.Name} | music {Music} lowpass {lowpass:F0} world {volume:F0}dB | camera y {camera.transform.position.y:F1} fov {camera.fieldOfView:F1} | " +
-                  $"ocean flow {WaveManager.Instance.Ocean.FlowOffset.x:F0} | {onScreen.Count} in play | scenery {string.Join(" ", counts.Select(c => $"{c.Key} {c.Value}"))}");
+                  $"ocean flow {WaveManager.Instance.Ocean.FlowOffset.x:F0} waves {WaveManager.Instance.GetWaves().Count} top {WaveManager.Instance.GetWaves().Select(w => w.WaveDimension.y).DefaultIfEmpty(0f).Max():F0} | {onScreen.Count} in play | scenery {string.Join(" ", counts.Select(c => $"{c.Key} {c.Value}"))}");
         }
     }
 }

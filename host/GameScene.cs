@@ -294,6 +294,7 @@ namespace WelmeVex.Host
             Raft = Set(go.AddComponent<Raft>(), r =>
             {
                 Configure(r, body, settings.RaftVelocity);
+                r.SnapOnRise = true;
                 r.SoundConfig = settings.Sound;
                 r.GlideSound = Loop(Child("GlideSound", go.transform), settings.Glide);
                 r.WaterSlideSound = Loop(Child("SlideSound", go.transform), settings.WaterSlide);

@@ -103,8 +103,8 @@ namespace WelmeVex.Host
                 b.MaxAngle = 30f; b.MinAngle = -30f; b.MaxAngleVelocity = 25f; b.MinAngleVelocity = -25f; b.RotationSpeed = 90f;
             });
 
-            Scenery(Mountain, new Vector3(40f, 30f, 30f), new Vector3(90f, 70f, 60f), 0f, cap: true);
-            Scenery(BackMountain, new Vector3(80f, 60f, 40f), new Vector3(160f, 120f, 80f), 0f, cap: true);
+            Scenery(Mountain, new Vector3(40f, 30f, 30f), new Vector3(90f, 70f, 60f), 0.35f, cap: true);
+            Scenery(BackMountain, new Vector3(80f, 60f, 40f), new Vector3(160f, 120f, 80f), 0.15f, cap: true);
             Scenery(Island, new Vector3(20f, 6f, 20f), new Vector3(50f, 12f, 40f), 0.9f, cap: false);
             Scenery(Cloud, new Vector3(30f, 8f, 10f), new Vector3(60f, 16f, 20f), 0.2f, cap: false);
         }

@@ -22,7 +22,8 @@ namespace UnityEngine
         static bool componentsChanged;
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-        internal static int FixedStepCount;
+        /// <summary>How many fixed steps have run since the last reset.</summary>
+        public static int FixedStepCount { get; private set; }
 
         /// <summary>Errors and exceptions logged by the game's scripts since the last reset.</summary>
         public static int Errors { get; internal set; }

@@ -1,0 +1,132 @@
+using UnityEngine;
+using UnityEngine.Audio;
+using WelmeVex.Components;
+using WelmeVex.Components.Audio;
+using WelmeVex.Components.Managers;
+using WelmeVex.Components.UI;
+using WelmeVex.Helpers;
+using WelmeVex.Helpers.Enums;
+using Xunit;
+
+namespace WelmeVex.Tests
+{
+    // Jobs 5, 6, 26: controls, action chains and style points, time.
+    public class ControlsTests
+    {
+        // A hold that starts as the first big wave lifts the raft, pulled up while it floats.
+        static readonly string[] Hold = { "14.6 move 960 540", "14.6 down", "16.0 move 960 900", "16.5 up" };
+
+        [Fact]
+        public void TapTiltsHoldFloatsPointerSteersAndSTogglesSlowMotion()
+        {
+            var play = new Play(Play.TutorialsDone, null, Hold[0], Hold[1], Hold[2], Hold[3], "20 key S", "21 key S").Run(14.5f);
+            var raft = play.Game.Scene.Raft;
+            float level = raft.BodyAngle;
+
+            play.Run(0.3f);
+            Assert.True(raft.BodyAngle > level + 5f);
+
+            play.Run(1.1f);
+            Assert.True(raft.IsFloating);
+            float floating = raft.BodyAngle;
+
+            play.Run(0.4f);
+            Assert.True(raft.BodyAngle > floating + 5f);
+
+            play.Run(4.1f);
+            Assert.Equal(0.1f, Time.timeScale, 3);
+            Assert.Equal(0.002f, Time.fixedDeltaTime, 4);
+            play.Run(1f);
+            Assert.Equal(1f, Time.timeScale, 3);
+        }
+
+        [Fact]
+        public void JumpBecomesAChainThatCompletesIntoThePoints()
+        {
+            var play = new Play(Play.TutorialsDone, null, Hold).Run(17.2f);
+            Assert.True(play.Printed("Jump"));
+            Assert.True(play.Printed("text Game.Chain(Clone): JUMP +"));
+            Assert.Equal(0f, GameLayer.Instance.SpiritPoints);
+
+            play.Run(4f);
+            Assert.True(GameLayer.Instance.SpiritPoints > 0f);
+            Assert.Equal(((int)GameLayer.Instance.SpiritPoints).ToString(), GameLayer.Instance.PointsText.text);
+        }
+
+        [Fact]
+        public void GlidesAndDivesAreDetectedAndScoredByTheirLength()
+        {
+            var play = new Play(Play.TutorialsDone).Run(12f);
+            var raft = play.Game.Scene.Raft;
+            raft.Disable = true;
+
+            raft.GravityFactor = 0.5f;
+            play.Run(1.5f);
+            Assert.True(play.Printed("GlideStart"));
+            Assert.True(play.Printed("text Game.Chain(Clone): GLIDE +"));
+            raft.GravityFactor = 1f;
+            play.Run(0.2f);
+            Assert.True(play.Printed("GlideEnd"));
+            Assert.True(play.Printed("Quest GlideDistance"));
+
+            raft.transform.localPosition = raft.transform.localPosition.Y(-20f);
+            play.Run(1.5f);
+            Assert.True(play.Printed("DiveStart"));
+            raft.transform.localPosition = raft.transform.localPosition.Y(0f);
+            play.Run(0.2f);
+            Assert.True(play.Printed("DiveEnd"));
+            Assert.True(play.Printed("text Game.Chain(Clone): DIVE +"));
+
+            play.Run(3.5f);
+            Assert.True(GameLayer.Instance.SpiritPoints > 0f);
+        }
+
+        [Fact]
+        public void ChainsAddABonusPerLinkAndCompleteOnDefeat()
+        {
+            new Play(Play.TutorialsDone).Run(12f);
+            var layer = GameLayer.Instance;
+
+            layer.AddChain("A +10", 10);
+            layer.AddChain("B +20", 20);
+            layer.AddChain("C +30", 30);
+            layer.CompleteChain();
+            Assert.Equal(120f, layer.SpiritPoints);
+            Assert.Equal(string.Format(LocalizationManager.Instance.CurrentLocalization.ChainFormat, 3, 120), layer.ChainTexts[0].text);
+
+            layer.AddChain("D +10", 10);
+            EventManager.Global.Fire(GameEvents.Defeat, DefeatReason.Bomb);
+            Assert.Equal(130f, layer.SpiritPoints);
+        }
+
+        [Fact]
+        public void TimeManagerSlowsPausesAndResumesScaledAndFixedTime()
+        {
+            Bare.Reset();
+            Bare.Add<ComponentManager>("ComponentManager");
+            var mixer = new AudioMixer();
+            Bare.Add<SoundManager>("Sound", s => { s.AudioMixer = mixer; s.WorldLowpassMinFrequency = 600f; s.WorldLowpassMaxFrequency = 22000f; });
+            var time = Bare.Add<TimeManager>("Time", t => { t.MinRate = 0.1f; t.AudioMixer = mixer; });
+
+            time.ToSlow();
+            mixer.GetFloat("WorldLowpassCutoffFrequency", out float lowpass);
+            Assert.Equal(600f, lowpass);
+            time.Pause();
+            mixer.GetFloat("WorldVolume", out float volume);
+            Assert.Equal(-80f, volume);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal(0f, Time.fixedDeltaTime);
+            int steps = Engine.FixedStepCount;
+            Bare.Frames(10);
+            Assert.Equal(steps, Engine.FixedStepCount);
+
+            time.Resume();
+            Assert.Equal(0.1f, Time.timeScale, 3);
+            Assert.Equal(0.002f, Time.fixedDeltaTime, 4);
+            time.ToNormal(0.5f);
+            Bare.Frames(31);
+            Assert.Equal(1f, Time.timeScale, 3);
+            Assert.Equal(0.02f, Time.fixedDeltaTime, 4);
+        }
+    }
+}

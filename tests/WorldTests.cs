@@ -1,0 +1,111 @@
+using System.Linq;
+using UnityEngine;
+using WelmeVex.Components;
+using WelmeVex.Components.Pooling;
+using WelmeVex.Components.World;
+using WelmeVex.Factory;
+using WelmeVex.Helpers.Enums;
+using WelmeVex.Host;
+using Xunit;
+
+namespace WelmeVex.Tests
+{
+    // Jobs 1-4, 19, 21: loader, run start, sailing, waves, scenery, cameras.
+    public class WorldTests
+    {
+        [Fact]
+        public void LoaderBuildsTheGameSceneOnceTheLoadReachesNinetyPercent()
+        {
+            var play = new Play().Run(0.5f);
+            Assert.Null(play.Game.Scene);
+
+            play.Run(0.5f);
+            Assert.NotNull(play.Game.Scene);
+            Assert.True(play.Printed("loading scene 1: 90 %"));
+            Assert.True(play.Printed("building scene 1"));
+        }
+
+        [Fact]
+        public void RunStartsWhenTheStartWaveReachesTheRaft()
+        {
+            var play = new Play(Play.TutorialsDone).Run(9f);
+            Assert.True(play.Printed("animator Intro: Started"));
+            Assert.True(play.Printed("wave Start"));
+            Assert.Equal(GameState.Spawning, WorldManager.Instance.GameState);
+            Assert.Equal(CharacterState.Dead, play.Game.Scene.Raft.CharacterState);
+
+            play.Run(2f);
+            Assert.Equal(GameState.Playing, WorldManager.Instance.GameState);
+            Assert.Equal(CharacterState.Alive, play.Game.Scene.Raft.CharacterState);
+            Assert.Equal(0f, play.Game.Scene.Raft.transform.localPosition.x, 1);
+            Assert.True(play.Printed("animator WhaleBody: Reset"));
+        }
+
+        [Fact]
+        public void SailingRaisesTheDistanceText()
+        {
+            var play = new Play(Play.TutorialsDone).Run(12f);
+            int first = WorldManager.Instance.DistanceInMeters;
+            play.Run(3f);
+
+            Assert.True(WorldManager.Instance.DistanceInMeters > first);
+            Assert.Equal(WorldManager.Instance.DistanceInMeters + "m", play.Game.Scene.DistanceText.text);
+        }
+
+        [Fact]
+        public void WavesComeFromTheConfigsFlowAndFlattenAfterAGameOver()
+        {
+            var play = new Play(Play.TutorialsDone).Run(25f);
+            var types = play.Lines.Where(l => l.Contains("  wave ")).Select(l => l.Split(' ').SkipWhile(w => w != "wave").ElementAt(1)).Distinct().ToList();
+            Assert.Contains("Start", types);
+            Assert.True(types.Count >= 3);
+            Assert.NotEqual(0f, WaveManager.Instance.Ocean.FlowOffset.x);
+
+            var raft = play.Game.Scene.Raft;
+            var bomb = ComponentManager.Instance.GetPooledComponent<KeyedPoolable>(PoolableKeyFactory.Get(Prefabs.Bomb));
+            bomb.transform.localPosition = raft.transform.localPosition;
+            play.Run(0.5f);
+            Assert.Equal(GameState.GameOver, WorldManager.Instance.GameState);
+
+            float height = WaveManager.Instance.GetWaves().Sum(w => w.WaveDimension.y);
+            play.Run(1f);
+            Assert.True(WaveManager.Instance.GetWaves().Sum(w => w.WaveDimension.y) < height - 5f);
+        }
+
+        [Fact]
+        public void SceneryScrollsWithTheWorldAndGoesBackToThePool()
+        {
+            var play = new Play(Play.TutorialsDone).Run(2f);
+            var mountains = Object.FindObjectsOfType<Mountain>();
+            var leftmost = mountains.OrderBy(m => m.transform.position.x).First();
+            float x = leftmost.transform.position.x;
+            Assert.Contains(mountains, m => m.UniqueKey == Prefabs.BackMountain);
+            Assert.Contains(mountains, m => m.UniqueKey == Prefabs.Mountain);
+
+            play.Run(1f);
+            Assert.True(leftmost.transform.position.x < x - 5f);
+
+            // it passes the tracking range, goes back to the pool and is spawned again far ahead
+            play.Run(5f);
+            Assert.True(leftmost.gameObject.activeSelf);
+            Assert.True(leftmost.transform.position.x > 200f);
+        }
+
+        [Fact]
+        public void CamerasFollowTheRaftAndTheScreenAspect()
+        {
+            var play = new Play(Play.TutorialsDone, null, "14 screen 1080 1920").Run(13.9f);
+            var camera = play.Game.Scene.Camera;
+            var raft = play.Game.Scene.Raft.transform;
+            float cameraLow = camera.transform.position.y, raftLow = raft.position.y;
+            Assert.Equal(60f * 9f / 16f, camera.fieldOfView, 1);
+
+            play.Run(0.5f);
+            Assert.Equal(60f, camera.fieldOfView, 1);
+
+            play.Run(1.6f);
+            Assert.True(raft.position.y > raftLow + 20f);
+            Assert.True(camera.transform.position.y > cameraLow + 20f);
+        }
+    }
+}
