@@ -13,7 +13,9 @@ using WelmeVex.Components.Pooling;
 using WelmeVex.Components.UI;
 using WelmeVex.Components.World;
 using WelmeVex.Components.World.Config;
+using WelmeVex.Data.EventData.Gesture;
 using WelmeVex.Helpers;
+using WelmeVex.Helpers.Enums;
 
 namespace WelmeVex.Host
 {
@@ -65,7 +67,11 @@ namespace WelmeVex.Host
 
             var settings = new Settings(Path.Combine(AppContext.BaseDirectory, "localization.tsv"));
             SceneManager.RegisterScene(0, () => LoaderScene.Build(settings));
-            SceneManager.RegisterScene(1, () => game.Scene = GameScene.Build(settings));
+            SceneManager.RegisterScene(1, () =>
+            {
+                game.Scene = GameScene.Build(settings);
+                EventManager.Global.Subscribe(new InputEvents(game), InputEvents.Names.Keys.ToArray());
+            });
             SceneManager.LoadScene(0);
             return game;
         }
@@ -179,6 +185,26 @@ namespace WelmeVex.Host
             lastFingers.Clear();
             foreach (var finger in fingers) lastFingers[finger.Key] = finger.Value;
             if (fingers.Count == 0) Input.touches = new Touch[0];
+        }
+
+        // Prints the input events the game broadcasts, with their data: nothing in the game hears most of them.
+        class InputEvents : IEventSubscriber
+        {
+            public static readonly Dictionary<int, string> Names = new[] { typeof(EventType.Touch), typeof(EventType.Touch.UI), typeof(EventType.Game) }
+                .SelectMany(type => type.GetFields()).ToDictionary(field => (int)field.GetValue(null), field => field.Name);
+            readonly Game game;
+
+            public InputEvents(Game game) => this.game = game;
+            public IList<int> SubscribedEvents { get; } = new List<int>();
+            public IList<int> GlobalSubscribedEvents { get; } = new List<int>();
+
+            public void OnEvent(int eventName, object data) => game.Print($"event {Names[eventName]}" + (data switch
+            {
+                TouchData touch => $" at {touch.Position}",
+                SwipeGestureData swipe => $" delta {swipe.SwipeDelta} in {swipe.Duration:F3}s",
+                ZoomGestureData zoom => $" zoom {zoom.ZoomDelta:F1}",
+                _ => "",
+            }));
         }
 
         static readonly string[] Spawned = { Prefabs.Bomb, Prefabs.Iceberg, Prefabs.Pentapus, Prefabs.Stingray, Prefabs.Fish, Prefabs.Bird, "shark" };
