@@ -74,7 +74,7 @@ namespace WelmeVex.Host
             c.MaxVelocity = 1.5f;
             c.FlowResetDistance = 40f;
             c.WaveDepth = 150f;
-            c.WaveOffsetPosition = new Vector3(0f, 0f, -50f);
+            c.WaveOffsetPosition = new Vector3(120f, 0f, -50f);
         });
 
         public readonly LevelConfig Level = Make<LevelConfig>(c =>
