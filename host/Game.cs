@@ -14,6 +14,7 @@ using WelmeVex.Components.UI;
 using WelmeVex.Components.World;
 using WelmeVex.Components.World.Config;
 using WelmeVex.Helpers;
+using WelmeVex.Helpers.Enums;
 
 namespace WelmeVex.Host
 {
@@ -30,6 +31,7 @@ namespace WelmeVex.Host
         readonly Dictionary<int, Vector2> fingers = new Dictionary<int, Vector2>();
         readonly Dictionary<int, Vector2> lastFingers = new Dictionary<int, Vector2>();
         readonly List<KeyCode> releases = new List<KeyCode>();
+        readonly Dictionary<string, DateTime> files = new Dictionary<string, DateTime>();
         int nextLine;
         float nextStatus = 1f;
         float reportRaftAt = -1f;
@@ -55,6 +57,7 @@ namespace WelmeVex.Host
             Application.systemLanguage = options.Language;
             Application.persistentDataPath = Path.GetFullPath(options.DataFolder);
             Directory.CreateDirectory(Application.persistentDataPath);
+            game.WatchFiles(false);
             Screen.SetResolution(1920, 1080, false);
             Screen.dpi = 0f;
             Debug.isDebugBuild = false;
@@ -97,6 +100,7 @@ namespace WelmeVex.Host
                 Engine.Frame(FrameTime);
                 UpdateTouches();
                 WatchSpawns();
+                WatchFiles(true);
                 if (reportRaftAt > 0f && Time.unscaledTime >= reportRaftAt - 1e-4f && Scene != null)
                 {
                     reportRaftAt = -1f;
@@ -205,6 +209,17 @@ namespace WelmeVex.Host
             waves.IntersectWith(WaveManager.Instance.GetWaves());
         }
 
+        // PNG files the game writes to the data folder: screenshots and the share image.
+        void WatchFiles(bool print)
+        {
+            foreach (var file in new DirectoryInfo(Application.persistentDataPath).GetFiles("*.png"))
+            {
+                if (files.TryGetValue(file.Name, out var written) && written == file.LastWriteTimeUtc) continue;
+                files[file.Name] = file.LastWriteTimeUtc;
+                if (print) Print($"file {file.Name} written ({file.Length} bytes)");
+            }
+        }
+
         void OnTextChanged(Component text, string value)
         {
             if (Scene != null && text == Scene.DistanceText) return;
@@ -237,7 +252,8 @@ namespace WelmeVex.Host
             Print($"status scale {Time.timeScale:F2} | {world.GameState} {raft.CharacterState} | distance {Scene.DistanceText.text} speed {world.CharacterVelocity:F1} | " +
                   $"raft y {raft.transform.localPosition.y:F1} angle {raft.BodyAngle:F0}{(raft.IsFloating ? " floating" : "")} | score {(int)GameLayer.Instance.Score} | " +
                   $"theme {ThemeManager.Instance.SharedTheme.Name} | music {Music} lowpass {lowpass:F0} world {volume:F0}dB | camera y {camera.transform.position.y:F1} fov {camera.fieldOfView:F1} | " +
-                  $"ocean flow {WaveManager.Instance.Ocean.FlowOffset.x:F0} | {onScreen.Count} in play | scenery {string.Join(" ", counts.Select(c => $"{c.Key} {c.Value}"))}");
+                  $"ocean flow {WaveManager.Instance.Ocean.FlowOffset.x:F0} | {onScreen.Count} in play | scenery {string.Join(" ", counts.Select(c => $"{c.Key} {c.Value}"))} | " +
+                  $"game time {Time.time:F2}{(Scene.Ghost.Floatable.CharacterState == CharacterState.Alive ? $" | ghost {Scene.Ghost.PlayerText.text} x {Scene.Ghost.transform.localPosition.x:F0}" : "")}");
         }
     }
 }

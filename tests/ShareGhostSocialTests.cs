@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using WelmeVex.Components.Managers;
+using WelmeVex.Data;
+using Xunit;
+
+namespace WelmeVex.Tests
+{
+    public class ShareGhostSocialTests
+    {
+        static float GameTime(Play play, string time)
+        {
+            var status = play.Lines.Find(line => line.Contains($" {time}  status"));
+            return float.Parse(Regex.Match(status, @"game time ([\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void WindowsKeysPauseStepAndCaptureAndShareHandsTheImageToTheIntent()
+        {
+            var play = new Play(Play.TutorialsDone, null, "1.5 key P", "2.5 key LeftBracket", "3.5 key P", "4 key O", "5.5 key S", "5.6 click Share");
+            Application.platform = RuntimePlatform.WindowsPlayer;
+            play.Run(5.7f);
+
+            Assert.InRange(GameTime(play, "3.00") - GameTime(play, "2.00"), 0.005f, 0.03f);
+            Assert.True(GameTime(play, "4.00") > GameTime(play, "3.00"));
+            var files = Directory.GetFiles(play.Data, "*.png").Select(Path.GetFileName).ToList();
+            foreach (var size in new[] { "1920x1080", "2048x1536", "1080x1920" }) Assert.Contains(files, file => file.EndsWith($"_{size}.png"));
+            Assert.Contains(files, file => Regex.IsMatch(file, @"^\d+\.png$"));
+            Assert.True(play.Printed($"putExtra(android.intent.extra.STREAM, android.net.Uri.fromFile(file://{play.Data}/share.png))"));
+        }
+
+        [Fact]
+        public void BotGhostSailsAheadAndCrashesWhenPassed()
+        {
+            var play = new Play(Play.TutorialsDone).Run(1f);
+            SocialManager.Instance.GhostData = new List<GhostData> { new GhostData { PlayerName = "Ada", Score = 15 } };
+            play.Run(15f);
+
+            Assert.True(play.Printed("text GhostScore: 15m"));
+            Assert.True(play.Printed("| ghost Ada x "));
+            Assert.True(play.Printed("text rewardtext(Clone): PASSED!"));
+        }
+
+        [Fact]
+        public void SignedOutGhostIsTheFirstBotJustAheadNotTheTopScore()
+        {
+            var prefs = "{\"Ints\":{\"WaveTutorialComplete\":1,\"RiseTutorialComplete\":1,\"DiveTutorialComplete\":1,\"TopScore\":120}}";
+            new Play(prefs).Run(1f);
+
+            Assert.Equal("Kai", SocialManager.Instance.GetGhostData(100).PlayerName);
+            Assert.Null(SocialManager.Instance.GetGhostData(145));
+        }
+
+        [Fact]
+        public void AndroidActivatesPlayGamesAndSignedOutButtonsDoNothing()
+        {
+            var play = new Play(Play.TutorialsDone, null, "1 click Leaderboard", "1.1 click Achievements");
+            Application.platform = RuntimePlatform.Android;
+            play.Run(1.2f);
+
+            Assert.True(play.Printed("PlayGamesPlatform activated"));
+            Assert.Equal(2, play.Lines.Count(line => line.Contains("sign-in refused")));
+            Assert.False(SocialManager.Instance.Authenticated);
+            Assert.True(play.Printed("click Achievements"));
+            Assert.False(play.Printed("Social: no"));
+        }
+    }
+}
