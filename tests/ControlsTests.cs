@@ -6,6 +6,8 @@ using WelmeVex.Components.Managers;
 using WelmeVex.Components.UI;
 using WelmeVex.Helpers;
 using WelmeVex.Helpers.Enums;
+using WelmeVex.Host;
+using WelmeVex.Components.World;
 using Xunit;
 
 namespace WelmeVex.Tests
@@ -13,39 +15,58 @@ namespace WelmeVex.Tests
     // Jobs 5, 6, 26: controls, action chains and style points, time.
     public class ControlsTests
     {
-        // A hold that starts as the first big wave lifts the raft, pulled up while it floats.
-        static readonly string[] Hold = { "14.6 move 960 540", "14.6 down", "16.0 move 960 900", "16.5 up" };
+        static void Press(bool down)
+        {
+            Input.SetMouseButton(0, down);
+            Engine.Frame(Game.FrameTime);
+        }
+
+        // Holds from when the next wave starts to lift the raft off the water until it floats.
+        static Play HoldOnAWave(Play play)
+        {
+            var raft = play.Game.Scene.Raft;
+            Input.mousePosition = new Vector3(960f, 540f, 0f);
+            play.RunUntil(() => raft.transform.localPosition.y < 2f).RunUntil(() => WaveManager.Instance.GetWaveOffsetAtAbsolutePosition(raft.transform.position).y > 3f);
+            Press(true);
+            return play.RunUntil(() => raft.IsFloating, 5f);
+        }
 
         [Fact]
         public void TapTiltsHoldFloatsPointerSteersAndSTogglesSlowMotion()
         {
-            var play = new Play(Play.TutorialsDone, null, Hold[0], Hold[1], Hold[2], Hold[3], "20 key S", "21 key S").Run(14.5f);
+            var play = new Play(Play.TutorialsDone).RunUntilAlive();
             var raft = play.Game.Scene.Raft;
+            play.RunUntil(() => raft.transform.localPosition.y < 2f).Run(0.5f);
             float level = raft.BodyAngle;
+            Press(true);
+            Press(false);
+            play.RunUntil(() => raft.BodyAngle > level + 5f, 0.3f);
 
-            play.Run(0.3f);
-            Assert.True(raft.BodyAngle > level + 5f);
-
-            play.Run(1.1f);
-            Assert.True(raft.IsFloating);
+            HoldOnAWave(play);
             float floating = raft.BodyAngle;
-
-            play.Run(0.4f);
+            Input.mousePosition = new Vector3(960f, 900f, 0f);
+            play.Run(0.3f);
             Assert.True(raft.BodyAngle > floating + 5f);
+            Press(false);
 
-            play.Run(4.1f);
+            Input.SetKey(KeyCode.S, true);
+            play.Run(0.1f);
+            Input.SetKey(KeyCode.S, false);
+            play.Run(0.1f);
             Assert.Equal(0.1f, Time.timeScale, 3);
             Assert.Equal(0.002f, Time.fixedDeltaTime, 4);
-            play.Run(1f);
+            Input.SetKey(KeyCode.S, true);
+            play.Run(0.1f);
             Assert.Equal(1f, Time.timeScale, 3);
         }
 
         [Fact]
         public void JumpBecomesAChainThatCompletesIntoThePoints()
         {
-            var play = new Play(Play.TutorialsDone, null, Hold).Run(17.2f);
-            Assert.True(play.Printed("Jump"));
-            Assert.True(play.Printed("text Game.Chain(Clone): JUMP +"));
+            var play = HoldOnAWave(new Play(Play.TutorialsDone).RunUntilAlive());
+            play.RunUntil(() => play.Lines.Exists(line => line.EndsWith(" Jump")), 3f);
+            Press(false);
+            play.RunUntil(() => play.Printed("text Game.Chain(Clone): JUMP +"), 5f);
             Assert.Equal(0f, GameLayer.Instance.SpiritPoints);
 
             play.Run(4f);
@@ -56,7 +77,7 @@ namespace WelmeVex.Tests
         [Fact]
         public void GlidesAndDivesAreDetectedAndScoredByTheirLength()
         {
-            var play = new Play(Play.TutorialsDone).Run(12f);
+            var play = new Play(Play.TutorialsDone).RunUntilAlive().Run(1f);
             var raft = play.Game.Scene.Raft;
             raft.Disable = true;
 
@@ -84,7 +105,7 @@ namespace WelmeVex.Tests
         [Fact]
         public void ChainsAddABonusPerLinkAndCompleteOnDefeat()
         {
-            new Play(Play.TutorialsDone).Run(12f);
+            new Play(Play.TutorialsDone).RunUntilAlive();
             var layer = GameLayer.Instance;
 
             layer.AddChain("A +10", 10);

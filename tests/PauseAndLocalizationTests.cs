@@ -26,10 +26,10 @@ namespace WelmeVex.Tests
         [Fact]
         public void FocusLossPausesOnlyWhileTheRaftIsAlive()
         {
-            var play = new Play(Play.TutorialsDone, null, "5 focus false", "5.5 focus true", "10.5 focus false").Run(10.4f);
+            var play = new Play(Play.TutorialsDone, null, "5 focus false", "5.5 focus true").RunUntilAlive();
             Assert.False(play.Printed("animator Pause: Show"));
 
-            play.Run(0.2f);
+            Engine.SendFocus(false);
             Assert.True(play.Printed("animator Pause: Show"));
         }
 

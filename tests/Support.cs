@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using WelmeVex.Helpers.Enums;
 using WelmeVex.Host;
 using Xunit;
 
@@ -41,6 +42,20 @@ namespace WelmeVex.Tests
             Game.Run(seconds);
             return this;
         }
+
+        /// <summary>Runs frame by frame until the condition holds; fails after the limit (simulated seconds).</summary>
+        public Play RunUntil(Func<bool> condition, float limit = 30f)
+        {
+            for (float time = 0f; !condition(); time += Game.FrameTime)
+            {
+                Assert.True(time < limit, "condition not met in time");
+                Game.Run(Game.FrameTime);
+            }
+            return this;
+        }
+
+        /// <summary>Runs until the raft has respawned and sails.</summary>
+        public Play RunUntilAlive() => RunUntil(() => Game.Scene?.Raft.CharacterState == CharacterState.Alive);
 
         public bool Printed(string text) => Lines.Exists(line => line.Contains(text));
     }

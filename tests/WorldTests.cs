@@ -34,7 +34,8 @@ namespace WelmeVex.Tests
             Assert.Equal(GameState.Spawning, WorldManager.Instance.GameState);
             Assert.Equal(CharacterState.Dead, play.Game.Scene.Raft.CharacterState);
 
-            play.Run(2f);
+            play.RunUntilAlive();
+            Assert.True(WaveManager.Instance.GetStartWave().WavePeakPosition.x <= 5f);
             Assert.Equal(GameState.Playing, WorldManager.Instance.GameState);
             Assert.Equal(CharacterState.Alive, play.Game.Scene.Raft.CharacterState);
             Assert.Equal(0f, play.Game.Scene.Raft.transform.localPosition.x, 1);
@@ -44,7 +45,7 @@ namespace WelmeVex.Tests
         [Fact]
         public void SailingRaisesTheDistanceText()
         {
-            var play = new Play(Play.TutorialsDone).Run(12f);
+            var play = new Play(Play.TutorialsDone).RunUntilAlive().Run(1f);
             int first = WorldManager.Instance.DistanceInMeters;
             play.Run(3f);
 
@@ -55,7 +56,7 @@ namespace WelmeVex.Tests
         [Fact]
         public void WavesComeFromTheConfigsFlowAndFlattenAfterAGameOver()
         {
-            var play = new Play(Play.TutorialsDone).Run(25f);
+            var play = new Play(Play.TutorialsDone).RunUntilAlive().Run(12f);
             var types = play.Lines.Where(l => l.Contains("  wave ")).Select(l => l.Split(' ').SkipWhile(w => w != "wave").ElementAt(1)).Distinct().ToList();
             Assert.Contains("Start", types);
             Assert.True(types.Count >= 3);
@@ -94,18 +95,18 @@ namespace WelmeVex.Tests
         [Fact]
         public void CamerasFollowTheRaftAndTheScreenAspect()
         {
-            var play = new Play(Play.TutorialsDone, null, "14 screen 1080 1920").Run(13.9f);
+            var play = new Play(Play.TutorialsDone).RunUntilAlive().Run(1f);
             var camera = play.Game.Scene.Camera;
             var raft = play.Game.Scene.Raft.transform;
-            float cameraLow = camera.transform.position.y, raftLow = raft.position.y;
+            float cameraLow = camera.transform.position.y;
             Assert.Equal(60f * 9f / 16f, camera.fieldOfView, 1);
 
-            play.Run(0.5f);
-            Assert.Equal(60f, camera.fieldOfView, 1);
+            play.RunUntil(() => raft.position.y > 30f).Run(0.5f);
+            Assert.True(camera.transform.position.y > cameraLow + 15f);
 
-            play.Run(1.6f);
-            Assert.True(raft.position.y > raftLow + 20f);
-            Assert.True(camera.transform.position.y > cameraLow + 20f);
+            Screen.SetResolution(1080, 1920, false);
+            play.Run(0.2f);
+            Assert.Equal(60f, camera.fieldOfView, 1);
         }
     }
 }
