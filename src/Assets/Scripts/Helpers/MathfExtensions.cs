@@ -58,7 +58,7 @@ public static class MathfExtensions
         if (t < split)        
             return EaseIn(from, mid, t / split, inFactor);            
         else 
-            return EaseOut(mid, to, (t - split) / split, outFactor);
+            return EaseOut(mid, to, (t - split) / (1f - split), outFactor);
     }
 
     public static float EaseOutIn(float from, float to, float t, float split = 0.5f, float outFactor = 2f, float inFactor = 2f)
@@ -67,7 +67,7 @@ public static class MathfExtensions
         if (t < split)
             return EaseOut(from, mid, t / split, outFactor);        
         else 
-            return EaseIn(mid, to, (t - split) / split, inFactor);            
+            return EaseIn(mid, to, (t - split) / (1f - split), inFactor);            
     }
 
     public static Vector2 EaseIn (Vector2 from, Vector2 to, float t)
