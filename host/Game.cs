@@ -14,6 +14,7 @@ using WelmeVex.Components.UI;
 using WelmeVex.Components.World;
 using WelmeVex.Components.World.Config;
 using WelmeVex.Helpers;
+using WelmeVex.Helpers.Enums;
 
 namespace WelmeVex.Host
 {
@@ -97,6 +98,7 @@ namespace WelmeVex.Host
                 Engine.Frame(FrameTime);
                 UpdateTouches();
                 WatchSpawns();
+                WatchWeather();
                 if (reportRaftAt > 0f && Time.unscaledTime >= reportRaftAt - 1e-4f && Scene != null)
                 {
                     reportRaftAt = -1f;
@@ -203,6 +205,26 @@ namespace WelmeVex.Host
                 if (waves.Add(wave)) Print($"wave {wave.WaveType} width {wave.WaveDimension.x:F0} height {wave.WaveDimension.y:F0} spacing {wave.Spacing:F0}");
             }
             waves.IntersectWith(WaveManager.Instance.GetWaves());
+        }
+
+        string weather;
+
+        // Theme and weather as a player sees them, when they change: the shared ocean material's color (shifting until it
+        // reaches the theme's own), rain and snow playing, lightning arcs on screen, mountain caps shown.
+        void WatchWeather()
+        {
+            var themes = ThemeManager.Instance;
+            if (Scene == null || themes == null || WorldManager.Instance == null) return;
+            var color = themes.SharedTheme.GetMaterials("Ocean").Materials[0].color;
+            var target = themes.GetTheme(themes.SharedTheme.Name).GetMaterials("Ocean").Materials[0].color;
+            bool shifting = Mathf.Abs(color.r - target.r) + Mathf.Abs(color.g - target.g) + Mathf.Abs(color.b - target.b) > 0.001f;
+            int arcs = WorldManager.Instance.Lightning.transform.childCount;
+            bool caps = UnityEngine.Object.FindObjectsOfType<Themeable>().Any(themeable => themeable.Tag == ThemeableTag.MountainCap);
+            string state = $"theme {themes.SharedTheme.Name}{(shifting ? " shifting" : "")} | rain {(WorldManager.Instance.RainParticles.Particles.isPlaying ? "on" : "off")} " +
+                           $"snow {(WorldManager.Instance.SnowParticles.Particles.isPlaying ? "on" : "off")} | lightning arcs {arcs} | caps {(caps ? "shown" : "hidden")}";
+            if (state == weather) return;
+            weather = state;
+            Print($"{state} | ocean color {color.r:F2} {color.g:F2} {color.b:F2}");
         }
 
         void OnTextChanged(Component text, string value)

@@ -59,6 +59,7 @@ namespace WelmeVex.Host
         public Camera Camera;
 
         readonly List<GameObject> wakeOrder = new List<GameObject>();
+        readonly List<AudioSource> loops = new List<AudioSource>();
         Settings settings;
         RectTransform canvas;
 
@@ -68,6 +69,7 @@ namespace WelmeVex.Host
             Prefabs.Build(settings);
             scene.BuildAll();
             foreach (var go in scene.wakeOrder) go.SetActive(true);
+            foreach (var source in scene.loops) source.Play();
             return scene;
         }
 
@@ -196,7 +198,7 @@ namespace WelmeVex.Host
                 t.Moon = Child("Moon", themes.transform);
                 t.Sun = Child("Sun", themes.transform);
                 t.ShiftDuration = 3f;
-                t.ThemeChangeInterval = 45f;
+                t.ThemeChangeInterval = 25f;
                 t.RainSounds = Loop(Child("RainSound", themes.transform), settings.Rain);
                 t.ThunderSounds = Loop(Child("StormSound", themes.transform), settings.ThunderAmbience);
                 t.ShaderProperties = settings.Shaders;
@@ -256,9 +258,11 @@ namespace WelmeVex.Host
             });
         }
 
-        static AudioSource Loop(GameObject go, AudioClip clip)
+        // A looping source that plays on awake (the game only sets its volume).
+        AudioSource Loop(GameObject go, AudioClip clip)
         {
             var source = go.AddComponent<AudioSource>();
+            loops.Add(source);
             source.clip = clip;
             source.loop = true;
             source.volume = 0f;

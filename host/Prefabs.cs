@@ -33,8 +33,11 @@ namespace WelmeVex.Host
             foreach (var key in new[] { Sound, WaveSound })
             {
                 var go = Prefab(key, Vector3.one);
-                go.AddComponent<AudioSource>();
+                var source = go.AddComponent<AudioSource>();
                 go.AddComponent<Sound>().UniqueKey = key;
+                if (key != WaveSound) continue;
+                source.clip = settings.WaveSound;
+                source.loop = true;
             }
 
             foreach (var key in new[] { Splash, Ripple, Crash, Hit, Collect })

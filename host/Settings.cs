@@ -255,12 +255,14 @@ namespace WelmeVex.Host
             MusicGroup = new AudioMixerGroup { name = "Music", audioMixer = Mixer };
             WorldGroup = new AudioMixerGroup { name = "World", audioMixer = Mixer };
             UIGroup = new AudioMixerGroup { name = "UI", audioMixer = Mixer };
+            Mixer.SetFloat("WorldLowpassCutoffFrequency", 22000f);
+            Mixer.SetFloat("WorldVolume", 0f);
             float loop = Bars * 4f / BPM * 60f;
             Music = new[]
             {
                 new AudioTrack { Audio = Clip("track calm", loop + 2f), StartVelocity = 0f },
-                new AudioTrack { Audio = Clip("track swift", loop + 2f), StartVelocity = 45f },
-                new AudioTrack { Audio = Clip("track wild", loop + 2f), StartVelocity = 65f },
+                new AudioTrack { Audio = Clip("track swift", loop + 2f), StartVelocity = 35f },
+                new AudioTrack { Audio = Clip("track wild", loop + 2f), StartVelocity = 48f },
             };
             Sound = Make<SoundConfig>(c =>
             {
