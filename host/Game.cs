@@ -215,6 +215,7 @@ namespace WelmeVex.Host
         static readonly string[] Scenery = { Prefabs.Mountain, Prefabs.BackMountain, Prefabs.Island, Prefabs.Cloud };
         readonly HashSet<KeyedPoolable> onScreen = new HashSet<KeyedPoolable>();
         readonly HashSet<WaveData> waves = new HashSet<WaveData>();
+        SharkState shark;
 
         // Hazards and collectables as they come into play.
         void WatchSpawns()
@@ -233,6 +234,9 @@ namespace WelmeVex.Host
                 if (waves.Add(wave)) Print($"wave {wave.WaveType} width {wave.WaveDimension.x:F0} height {wave.WaveDimension.y:F0} spacing {wave.Spacing:F0}");
             }
             waves.IntersectWith(WaveManager.Instance.GetWaves());
+            if (Scene.Shark.State == shark) return;
+            shark = Scene.Shark.State;
+            Print($"shark {shark} at {Scene.Shark.transform.position}");
         }
 
         // PNG files the game writes to the data folder: screenshots and the share image.
