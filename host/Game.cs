@@ -228,7 +228,7 @@ namespace WelmeVex.Host
                 if (onScreen.Add(poolable)) Print($"spawn {poolable.UniqueKey} at {poolable.transform.position}");
             }
             onScreen.IntersectWith(active);
-            if (WaveManager.Instance == null) return;
+            if (Scene == null) return;
             foreach (var wave in WaveManager.Instance.GetWaves())
             {
                 if (waves.Add(wave)) Print($"wave {wave.WaveType} width {wave.WaveDimension.x:F0} height {wave.WaveDimension.y:F0} spacing {wave.Spacing:F0}");
