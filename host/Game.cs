@@ -107,6 +107,7 @@ namespace WelmeVex.Host
                 WatchSpawns();
                 WatchFiles(true);
                 WatchWeather();
+                WatchQuestImages();
                 if (reportRaftAt > 0f && Time.unscaledTime >= reportRaftAt - 1e-4f && Scene != null)
                 {
                     reportRaftAt = -1f;
@@ -264,6 +265,25 @@ namespace WelmeVex.Host
             if (state == weather) return;
             weather = state;
             Print($"{state} | ocean color {color.r:F2} {color.g:F2} {color.b:F2}");
+        }
+
+        readonly Dictionary<UnityEngine.UI.Image, bool> lit = new Dictionary<UnityEngine.UI.Image, bool>();
+
+        // The game-over screen's quest ticks and stars while its quest animation runs: lit (alpha 1) or faded again.
+        void WatchQuestImages()
+        {
+            var overlay = Scene?.GameOver;
+            if (overlay == null || !overlay.Animator.GetBool("Quest"))
+            {
+                lit.Clear();
+                return;
+            }
+            foreach (var image in overlay.Ticks.Concat(overlay.Stars))
+            {
+                bool on = image.color.a >= 1f;
+                if (lit.TryGetValue(image, out bool was) && was != on) Print($"image {image.name} {(on ? "lit" : "faded")}");
+                lit[image] = on;
+            }
         }
 
         void OnTextChanged(Component text, string value)

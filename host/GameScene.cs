@@ -56,6 +56,7 @@ namespace WelmeVex.Host
         public Whale Whale;
         public Shark Shark;
         public Ghost Ghost;
+        public GameOverOverlay GameOver;
         public Camera Camera;
 
         readonly List<GameObject> wakeOrder = new List<GameObject>();
@@ -533,7 +534,7 @@ namespace WelmeVex.Host
             var over = Ui("GameOver", canvas, center, Vector2.zero, new Vector2(1920f, 1080f));
             var overQuests = Ui("GameOver.Quests", over, center, new Vector2(0f, -150f), new Vector2(1000f, 400f));
             var (quests, ticks, stars) = QuestLines("GameOver", overQuests);
-            var gameOver = Set(over.gameObject.AddComponent<GameOverOverlay>(), g =>
+            var gameOver = GameOver = Set(over.gameObject.AddComponent<GameOverOverlay>(), g =>
             {
                 g.TutorialOverlay = tutorial;
                 g.Animator = over.gameObject.AddComponent<Animator>();

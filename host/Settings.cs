@@ -214,13 +214,13 @@ namespace WelmeVex.Host
 
         public readonly List<QuestAsset> Quests = new List<QuestAsset>
         {
-            QuestsOf(1, Q(QuestType.SailDistance, 250f), Q(QuestType.FishCollected, 3f), Q(QuestType.GlideDistance, 20f)),
+            QuestsOf(1, Q(QuestType.SailDistance, 150f), Q(QuestType.FishCollected, 3f), Q(QuestType.GlideDistance, 20f)),
             QuestsOf(2, Q(QuestType.WavesJumped, 3f), Q(QuestType.BirdsCollected, 2f), Q(QuestType.OverBomb, 1f)),
-            QuestsOf(3, Q(QuestType.DiveUnder, 2f), Q(QuestType.AvoidWhale, 1f), Q(QuestType.SpiritScoreTotal, 500f)),
-            QuestsOf(4, Q(QuestType.UnderShark, 1f), Q(QuestType.SailDistance, 600f, singleRun: true), Q(QuestType.SpiritChainCount, 3f)),
+            QuestsOf(3, Q(QuestType.DiveUnder, 2f), Q(QuestType.AvoidWhale, 1f), Q(QuestType.SpiritScoreTotal, 500f, chained: true)),
+            QuestsOf(4, Q(QuestType.UnderShark, 1f), Q(QuestType.SailDistance, 600f, singleRun: true), Q(QuestType.SpiritChainCount, 3f, chained: true)),
             QuestsOf(5, Q(QuestType.GlideOver, 3f, chained: true), Q(QuestType.AerialWaveCatch, 2f), Q(QuestType.UnderPentapus, 1f)),
             QuestsOf(6, Q(QuestType.AvoidStingray, 1f), Q(QuestType.DiveDistance, 2f, chained: true), Q(QuestType.AerialWaveDrop, 1f)),
-            QuestsOf(7, Q(QuestType.SpiritScoreChain, 200f), Q(QuestType.DiveWaveCatch, 1f), Q(QuestType.OverShark, 1f)),
+            QuestsOf(7, Q(QuestType.SpiritScoreChain, 200f, chained: true), Q(QuestType.DiveWaveCatch, 1f), Q(QuestType.OverShark, 1f)),
             QuestsOf(8, Q(QuestType.UnderBomb, 2f), Q(QuestType.FishCollected, 10f, singleRun: true), Q(QuestType.BirdsCollected, 5f, singleRun: true)),
         };
 

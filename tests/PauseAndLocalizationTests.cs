@@ -16,7 +16,7 @@ namespace WelmeVex.Tests
             var play = new Play(Play.TutorialsDone, null, "1 click Pause", "2 click Continue").Run(3f);
 
             Assert.True(play.Printed("text Pause.Level: LEVEL 1"));
-            Assert.True(play.Printed("text Pause.Quest1: SAIL 250M (0%)"));
+            Assert.True(play.Printed("text Pause.Quest1: SAIL 150M (0%)"));
             Assert.Contains("scale 0.00", Status(play, "2.00"));
             Assert.Contains("world -80dB", Status(play, "2.00"));
             Assert.Contains("scale 1.00", Status(play, "3.00"));
@@ -40,8 +40,8 @@ namespace WelmeVex.Tests
             Application.systemLanguage = SystemLanguage.German;
             play.Run(1.2f);
 
-            Assert.True(play.Printed("text GameOver.Quest1: SEGLE 250 M (0%)"));
-            Assert.True(play.Printed("text Pause.Quest1: NAVEGA 250 M (0%)"));
+            Assert.True(play.Printed("text GameOver.Quest1: SEGLE 150 M (0%)"));
+            Assert.True(play.Printed("text Pause.Quest1: NAVEGA 150 M (0%)"));
             Assert.Equal(Languages.Spanish, LocalDataHelper.Localization);
         }
 
@@ -53,9 +53,9 @@ namespace WelmeVex.Tests
             Application.systemLanguage = SystemLanguage.German;
             play.Run(1.5f);
 
-            Assert.True(play.Printed("text GameOver.Quest1: 250m航海する (0%)"));
-            Assert.True(play.Printed("text Pause.Quest1: SAIL 250M (0%)"));
-            Assert.True(play.Printed("text Pause.Quest1: 250m航海する (0%)"));
+            Assert.True(play.Printed("text GameOver.Quest1: 150m航海する (0%)"));
+            Assert.True(play.Printed("text Pause.Quest1: SAIL 150M (0%)"));
+            Assert.True(play.Printed("text Pause.Quest1: 150m航海する (0%)"));
         }
 
         [Theory]
