@@ -85,8 +85,9 @@ namespace WelmeVex.Host
             c.BombMinDistance = 300f; c.BombMinInterval = 6f; c.BombMaxInterval = 10f; c.BombIntervalFactor = 0.6f; c.BombRetryInterval = 2f;
             c.MinSharkDistance = 500f; c.SharkMinInterval = 8f; c.SharkMaxInterval = 14f; c.SharkIntervalFactor = 0.6f; c.SharkRetryInterval = 2f;
             c.MinPentapusWaveHeight = 12f; c.PentapusWaveOffset = new Vector3(0f, 2f, 0f);
-            c.MinPentapusDistance = 900f; c.PentapusMinInterval = 10f; c.PentapusMaxInterval = 16f; c.PentapusIntervalFactor = 0.6f; c.PentapusRetryInterval = 2f;
-            c.MinMantarayDistance = 1100f; c.MantarayMinInterval = 10f; c.MantarayMaxInterval = 16f; c.MantarayIntervalFactor = 0.6f; c.MantarayRetryInterval = 2f;
+            // Pentapus and stingray (not held back by the tutorial) come after a first run's tutorial ends.
+            c.MinPentapusDistance = 1800f; c.PentapusMinInterval = 10f; c.PentapusMaxInterval = 16f; c.PentapusIntervalFactor = 0.6f; c.PentapusRetryInterval = 2f;
+            c.MinMantarayDistance = 2200f; c.MantarayMinInterval = 10f; c.MantarayMaxInterval = 16f; c.MantarayIntervalFactor = 0.6f; c.MantarayRetryInterval = 2f;
             c.MinIcebergDistance = 700f; c.IcebergMinWaveHeight = 10f;
             c.IcebergMinHeightFactor = 0.6f; c.IcebergMaxHeightFactor = 1.2f; c.IcebergMinWidthFactor = 0.8f; c.IcebergMaxWidthFactor = 1.4f;
             c.IcebergMaxHeight = 30f; c.IcebergMaxWidth = 40f;
@@ -100,7 +101,8 @@ namespace WelmeVex.Host
         public readonly List<WaveConfig> Waves = new List<WaveConfig>
         {
             WaveOf(WaveType.Start, false, 0f, 0f, 110f, 110f, 0.16f, 0.16f, 0.5f, 0.5f, 60f, 60f),
-            WaveOf(WaveType.Glide, false, 0f, 0f, 90f, 110f, 0.14f, 0.18f, 0.45f, 0.55f, 30f, 50f),
+            // The tutorial's waves: gentle glide waves lift the speed past 40, where launch (Tsunami) waves come.
+            WaveOf(WaveType.Glide, false, 0f, 0f, 120f, 140f, 0.1f, 0.12f, 0.45f, 0.55f, 20f, 40f),
             WaveOf(WaveType.Tsunami, false, 0f, 0f, 120f, 140f, 0.2f, 0.24f, 0.45f, 0.55f, 50f, 70f),
             WaveOf(WaveType.Normal, true, 3f, 0.6f, 70f, 100f, 0.08f, 0.14f, 0.45f, 0.55f, 20f, 50f),
             WaveOf(WaveType.Swell, true, 3f, 0.6f, 90f, 140f, 0.1f, 0.16f, 0.45f, 0.6f, 20f, 50f),
@@ -133,7 +135,7 @@ namespace WelmeVex.Host
         {
             c.Gravity = -60f;
             c.FloatMinGravityFactor = 0.05f;
-            c.FloatMaxGravityFactor = 0.3f;
+            c.FloatMaxGravityFactor = 0.9f;
         });
 
         public readonly SurfaceTensionConfig SurfaceTension = Make<SurfaceTensionConfig>(c =>
@@ -146,12 +148,14 @@ namespace WelmeVex.Host
             c.AngleBoostFactor = 2f; c.JumpWaveVelocityFactor = 1f; c.JumpCharacterVelocityFactor = 0.5f;
         });
 
+        // A dive from about 40 high (sliding down while gliding) passes DiveBuoyancyDepth and sinks nose down
+        // until taps tilt the raft up and the dive buoyancy lifts it.
         public readonly BuoyancyConfig Buoyancy = Make<BuoyancyConfig>(c =>
         {
-            c.DragFactor = 3f; c.MinDrag = 0f; c.MaxDrag = 50f; c.MaxWaterVelocity = 45f;
+            c.DragFactor = 3f; c.MinDrag = 0f; c.MaxDrag = 50f; c.MaxWaterVelocity = 70f;
             c.MinBuoyancyFactor = 0.5f; c.NegativeAngleMinBuoyancyFactor = 0.7f; c.BuoyancyFactorAngleRange = 60f;
             c.MinBuoyancy = 70f; c.MaxBuoyancy = 220f; c.BuoyancyMinRange = 0f; c.BuoyancyMaxRange = 10f;
-            c.DiveBuoyancy = 90f; c.DiveBuoyancyDepth = 8f; c.MaxDiveBuoyancyAngle = 20f; c.MinDiveBuoyancyAngle = -20f;
+            c.DiveBuoyancy = 150f; c.DiveBuoyancyDepth = 7f; c.MaxDiveBuoyancyAngle = 20f; c.MinDiveBuoyancyAngle = -20f;
         });
 
         public readonly RotationConfig Rotation = Make<RotationConfig>(c =>
@@ -169,7 +173,7 @@ namespace WelmeVex.Host
             c.AccelerationRange = 2f; c.AccelerationHeight = 0.5f;
             c.SurfaceDeceleration = -6f; c.InWaveDeceleration = -10f; c.SubmergedDeceleration = -6f;
             c.FloatMinDeceleration = -1f; c.FloatDefaultDeceleration = -2f; c.FloatMaxDeceleration = -6f;
-            c.FloatMinVelocity = -8f; c.FloatDefaultVelocity = 0f; c.FloatMaxVelocity = 6f;
+            c.FloatMinVelocity = -70f; c.FloatDefaultVelocity = 0f; c.FloatMaxVelocity = 6f;
             c.MaxDecelerationDepth = 20f;
         });
 
