@@ -74,11 +74,7 @@ namespace WelmeVex.Host
             return scene;
         }
 
-        static T Set<T>(T component, Action<T> set)
-        {
-            set(component);
-            return component;
-        }
+        static T Set<T>(T component, Action<T> set) => Prefabs.Set(component, set);
 
         GameObject Root(string name)
         {

@@ -112,7 +112,8 @@ namespace WelmeVex.Host
             Scenery(Cloud, new Vector3(30f, 8f, 10f), new Vector3(60f, 16f, 20f), 0.2f, cap: false);
         }
 
-        static T Set<T>(T component, Action<T> set)
+        // Sets a new component's fields where it is added.
+        internal static T Set<T>(T component, Action<T> set)
         {
             set(component);
             return component;

@@ -1,14 +1,12 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using WelmeVex.Components;
 using WelmeVex.Components.Characters;
 using WelmeVex.Components.Managers;
 using WelmeVex.Components.Pooling;
 using WelmeVex.Components.UI;
 using WelmeVex.Components.World;
 using WelmeVex.Data.Assets;
-using WelmeVex.Factory;
 using WelmeVex.Helpers;
 using WelmeVex.Helpers.Enums;
 using WelmeVex.Host;
@@ -21,11 +19,10 @@ namespace WelmeVex.Tests
     {
         static Localization Texts => LocalizationManager.Instance.CurrentLocalization;
 
-        // Takes an object from its pool, as the game's spawners do, and puts it where the test needs it.
+        // A pooled object put on the raft's path, tracked by the world as its spawner would.
         static KeyedPoolable Place(string key, Vector3 position, bool track = false)
         {
-            var poolable = ComponentManager.Instance.GetPooledComponent<KeyedPoolable>(PoolableKeyFactory.Get(key));
-            poolable.transform.localPosition = position;
+            var poolable = Play.Place(key, position);
             if (track) WorldManager.Instance.TrackObject(poolable);
             return poolable;
         }

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using WelmeVex.Components;
 using WelmeVex.Components.Characters;
 using WelmeVex.Components.Managers;
-using WelmeVex.Components.Pooling;
 using WelmeVex.Components.UI;
 using WelmeVex.Data.Assets;
-using WelmeVex.Factory;
 using WelmeVex.Helpers;
 using WelmeVex.Helpers.Enums;
 using WelmeVex.Host;
@@ -29,9 +26,6 @@ namespace WelmeVex.Tests
                 return this;
             }
         }
-
-        static void Place(string key, Vector3 position) =>
-            ComponentManager.Instance.GetPooledComponent<KeyedPoolable>(PoolableKeyFactory.Get(key)).transform.localPosition = position;
 
         // The game scene built and started, the raft not yet spawned.
         static Play Started(string prefs = Play.TutorialsDone, string data = null)
@@ -71,12 +65,12 @@ namespace WelmeVex.Tests
             var play = new Play(Play.TutorialsDone).RunUntilAlive();
             var raft = play.Game.Scene.Raft;
             play.RunUntil(() => play.Printed("Quest SailDistance 1/150"), 2f);
-            for (int i = 0; i < 3; i++) Place(Prefabs.Fish, raft.transform.position);
+            for (int i = 0; i < 3; i++) Play.Place(Prefabs.Fish, raft.transform.position);
             play.RunUntil(() => play.Printed("Quest FishCollected 3/3"), 1f);
             Assert.True(play.Printed("Quest FishCollected 1/3"));
             Assert.True(play.Printed("text Game.QuestComplete: COLLECT 3 FISH"));
 
-            Place(Prefabs.Bomb, raft.transform.position);
+            Play.Place(Prefabs.Bomb, raft.transform.position);
             play.RunUntil(() => play.Printed("animator GameOver: Quest off"), 10f);
             Assert.True(play.Printed("image GameOver.Tick2 lit"));
             Assert.True(play.Printed("image GameOver.Star1 lit"));

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using WelmeVex.Components;
+using WelmeVex.Components.Pooling;
+using WelmeVex.Factory;
 using WelmeVex.Helpers.Enums;
 using WelmeVex.Host;
 using Xunit;
@@ -56,6 +59,14 @@ namespace WelmeVex.Tests
 
         /// <summary>Runs until the raft has respawned and sails.</summary>
         public Play RunUntilAlive() => RunUntil(() => Game.Scene?.Raft.CharacterState == CharacterState.Alive);
+
+        /// <summary>Takes an object from its pool, as the game's spawners do, and puts it where the test needs it.</summary>
+        public static KeyedPoolable Place(string key, Vector3 position)
+        {
+            var poolable = ComponentManager.Instance.GetPooledComponent<KeyedPoolable>(PoolableKeyFactory.Get(key));
+            poolable.transform.localPosition = position;
+            return poolable;
+        }
 
         public bool Printed(string text) => Lines.Exists(line => line.Contains(text));
     }

@@ -3,12 +3,10 @@ using System.Linq;
 using UnityEngine;
 using WelmeVex.Components;
 using WelmeVex.Components.Managers;
-using WelmeVex.Components.Pooling;
 using WelmeVex.Components.UI;
 using WelmeVex.Components.World;
 using WelmeVex.Components.World.Config;
 using WelmeVex.Data.Assets;
-using WelmeVex.Factory;
 using WelmeVex.Helpers;
 using WelmeVex.Helpers.Enums;
 using WelmeVex.Host;
@@ -42,8 +40,7 @@ namespace WelmeVex.Tests
 
         static void Bomb(Play play)
         {
-            var bomb = ComponentManager.Instance.GetPooledComponent<KeyedPoolable>(PoolableKeyFactory.Get(Prefabs.Bomb));
-            bomb.transform.localPosition = play.Game.Scene.Raft.transform.position;
+            Play.Place(Prefabs.Bomb, play.Game.Scene.Raft.transform.position);
             play.RunUntil(() => WorldManager.Instance.GameState == GameState.GameOver, 1f);
         }
 

@@ -1,9 +1,6 @@
 using System.Linq;
 using UnityEngine;
-using WelmeVex.Components;
-using WelmeVex.Components.Pooling;
 using WelmeVex.Components.World;
-using WelmeVex.Factory;
 using WelmeVex.Helpers.Enums;
 using WelmeVex.Host;
 using Xunit;
@@ -63,8 +60,7 @@ namespace WelmeVex.Tests
             Assert.NotEqual(0f, WaveManager.Instance.Ocean.FlowOffset.x);
 
             var raft = play.Game.Scene.Raft;
-            var bomb = ComponentManager.Instance.GetPooledComponent<KeyedPoolable>(PoolableKeyFactory.Get(Prefabs.Bomb));
-            bomb.transform.localPosition = raft.transform.localPosition;
+            Play.Place(Prefabs.Bomb, raft.transform.localPosition);
             play.Run(0.5f);
             Assert.Equal(GameState.GameOver, WorldManager.Instance.GameState);
 

@@ -14,7 +14,7 @@ namespace UnityEngine
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         Space, Return, Escape, Backspace, Tab, LeftBracket, RightBracket,
-        UpArrow, DownArrow, LeftArrow, RightArrow, KeypadEnter
+        UpArrow, DownArrow, LeftArrow, RightArrow
     }
 
     public enum TouchPhase
@@ -45,7 +45,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
-        public static int touchCount => touches.Length;
 
         /// <summary>Stand-in only: the host presses or releases a key.</summary>
         public static void SetKey(KeyCode key, bool down)
@@ -72,15 +71,7 @@ namespace UnityEngine
 
         public static bool GetButtonDown(string button)
         {
-            switch (button)
-            {
-                case "Submit":
-                    return GetKeyDown(KeyCode.Return) || GetKeyDown(KeyCode.KeypadEnter) || GetKeyDown(KeyCode.Space);
-                case "Cancel":
-                    return GetKeyDown(KeyCode.Escape);
-                default:
-                    return false;
-            }
+            return button == "Submit" && (GetKeyDown(KeyCode.Return) || GetKeyDown(KeyCode.Space));
         }
 
         internal static void EndFrame()
@@ -152,9 +143,7 @@ namespace UnityEngine
         // Writes the (blank) frame as a PNG file in the persistent data folder.
         public static void CaptureScreenshot(string filename)
         {
-            string path = Path.Combine(persistentDataPath, filename);
-            Png.Write(path, Screen.width, Screen.height);
-            Debug.Log($"Screenshot written: {path}");
+            Png.Write(Path.Combine(persistentDataPath, filename), Screen.width, Screen.height);
         }
     }
 
@@ -166,8 +155,6 @@ namespace UnityEngine
         public static Action<string> Output = Console.WriteLine;
 
         public static void Log(object message) => Output(message?.ToString() ?? "Null");
-
-        public static void LogWarning(object message) => Output("Warning: " + message);
 
         public static void LogError(object message)
         {
@@ -238,12 +225,6 @@ namespace UnityEngine
         {
             Remove(key);
             Data.Strings[key] = value;
-            Save();
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
             Save();
         }
 

@@ -84,11 +84,11 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<T> Active<T>() where T : Component
+        internal static IEnumerable<T> Active<T>() where T : Object
         {
             foreach (var component in Components)
             {
-                if (component is T found && !found.destroyed && found.gameObject.activeInHierarchy) yield return found;
+                if (component is T found && !component.destroyed && component.gameObject.activeInHierarchy) yield return found;
             }
         }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -42,15 +43,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
         public static Object Instantiate(Object original) => Cloner.Clone(original, null);
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var found = new List<T>();
-            foreach (var component in Engine.Components)
-            {
-                if (component is T match && !component.destroyed && component.gameObject.activeInHierarchy) found.Add(match);
-            }
-            return found.ToArray();
-        }
+        public static T[] FindObjectsOfType<T>() where T : Object => Engine.Active<T>().ToArray();
 
         public static void Destroy(Object obj)
         {
@@ -198,22 +191,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (var component in components)
-            {
-                if (type.IsInstanceOfType(component)) return component;
-            }
-            return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            var results = new List<T>();
-            GetComponents(results);
-            return results.ToArray();
-        }
-
         public void GetComponents<T>(List<T> results)
         {
             results.Clear();
@@ -223,36 +200,21 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            var results = new List<T>();
-            GetComponentsInChildren(false, results);
-            return results.Count > 0 ? results[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var results = new List<T>();
-            GetComponentsInChildren(includeInactive, results);
-            return results.ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        // Components of active objects only, as Unity's default.
+        public void GetComponentsInChildren<T>(List<T> results)
         {
             results.Clear();
-            Collect(this, includeInactive, results);
+            Collect(this, results);
         }
 
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> results)
+        static void Collect<T>(GameObject go, List<T> results)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!go.activeInHierarchy) return;
             foreach (var component in go.components)
             {
                 if (component is T found) results.Add(found);
             }
-            foreach (var child in go.transformComponent.Children()) Collect(child.gameObject, includeInactive, results);
+            foreach (var child in go.transformComponent.Children()) Collect(child.gameObject, results);
         }
 
         // Calls a method by name on every script of this object, as animation events do.
@@ -288,13 +250,8 @@ namespace UnityEngine
 
         public bool CompareTag(string value) => owner.CompareTag(value);
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
         public void GetComponents<T>(List<T> results) => owner.GetComponents(results);
-        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public void GetComponentsInChildren<T>(List<T> results) => owner.GetComponentsInChildren(results);
-        public void SendMessage(string methodName) => owner.SendMessage(methodName);
 
         // Called when the object leaves the hierarchy's active state or the component is removed.
         internal virtual void OnDeactivated() { }

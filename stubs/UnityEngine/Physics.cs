@@ -35,7 +35,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public bool isKinematic;
     }
 
     public static class Physics

@@ -50,7 +50,6 @@ namespace UnityEngine
         public Color GetColor(string name) => colors.TryGetValue(name, out var value) ? value : Color.clear;
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var value) ? value : 0f;
-        public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name);
     }
 
     public class Mesh : Object
@@ -91,18 +90,6 @@ namespace UnityEngine
         {
             get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
             set => sharedMaterials = new[] { value };
-        }
-
-        public Material material
-        {
-            get => sharedMaterial;
-            set => sharedMaterial = value;
-        }
-
-        public Material[] materials
-        {
-            get => sharedMaterials;
-            set => sharedMaterials = value;
         }
 
         // The box the renderer covers: its mesh's size (a unit box without one) placed by the transform.
@@ -181,7 +168,6 @@ namespace UnityEngine
         public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule { system = this };
 
         public bool isPlaying => playing;
-        public int particleCount => emitted;
 
         public void Play()
         {
@@ -216,7 +202,6 @@ namespace UnityEngine
         public RenderTexture targetTexture;
         public TransparencySortMode transparencySortMode;
         public Vector3 transparencySortAxis = Vector3.forward;
-        [NonSerialized] int renders;
 
         public static Camera main
         {
@@ -232,10 +217,9 @@ namespace UnityEngine
 
         public float aspect => (float)Screen.width / Screen.height;
 
-        /// <summary>How many times the game asked this camera to render.</summary>
-        public int RenderCount => renders;
-
-        public void Render() => renders++;
+        public void Render()
+        {
+        }
 
         float FocalScale => Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 

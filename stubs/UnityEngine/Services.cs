@@ -138,8 +138,8 @@ namespace UnityEngine.SceneManagement
         static readonly List<AsyncOperation> loading = new List<AsyncOperation>();
         static readonly Dictionary<AsyncOperation, int> targets = new Dictionary<AsyncOperation, int>();
 
-        /// <summary>How fast a load's progress rises, per second of real time.</summary>
-        public static float LoadSpeed = 1.5f;
+        // How fast a load's progress rises, per second of real time.
+        const float LoadSpeed = 1.5f;
 
         /// <summary>Stand-in only: the host says how a scene is built.</summary>
         public static void RegisterScene(int sceneBuildIndex, Action build) => builders[sceneBuildIndex] = build;

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
 
         public RectTransform rectTransform => transform as RectTransform;
     }
@@ -60,7 +59,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool blocksRaycasts = true;
-        public bool interactable = true;
     }
 }
 
@@ -85,16 +83,9 @@ namespace UnityEngine.EventSystems
         void OnPointerExit(PointerEventData eventData);
     }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        public PointerEventData(EventSystem eventSystem)
         {
         }
 
@@ -104,7 +95,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
     }
 
     public class EventSystem : Behaviour
@@ -127,7 +117,7 @@ namespace UnityEngine.EventSystems
             raycastResults.Clear();
             foreach (var graphic in Engine.Active<UI.Graphic>())
             {
-                if (!graphic.enabled || !graphic.raycastTarget || graphic.rectTransform == null || !Receives(graphic.transform)) continue;
+                if (!graphic.enabled || graphic.rectTransform == null || !Receives(graphic.transform)) continue;
                 if (graphic.rectTransform.ScreenRect.Contains(eventData.position)) raycastResults.Insert(0, new RaycastResult { gameObject = graphic.gameObject });
             }
         }
