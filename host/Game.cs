@@ -33,6 +33,7 @@ namespace WelmeVex.Host
         readonly Dictionary<int, Vector2> lastFingers = new Dictionary<int, Vector2>();
         readonly List<KeyCode> releases = new List<KeyCode>();
         readonly Dictionary<string, DateTime> files = new Dictionary<string, DateTime>();
+        readonly Dictionary<string, bool> shown = new Dictionary<string, bool>();
         int nextLine;
         float nextStatus = 1f;
         float reportRaftAt = -1f;
@@ -66,6 +67,10 @@ namespace WelmeVex.Host
             UnityEngine.UI.Text.Changed += game.OnTextChanged;
             AudioSource.Played += game.OnSoundPlayed;
             Animator.Changed += (animator, parameter, value) => game.Print($"animator {animator.name}: {parameter}{(value ? "" : " off")}");
+            Animator.Changed += (animator, parameter, value) =>
+            {
+                if (parameter == "Show" || parameter == "Hide") game.shown[animator.name] = parameter == "Show" && value;
+            };
 
             var settings = new Settings(Path.Combine(AppContext.BaseDirectory, "localization.tsv"));
             SceneManager.RegisterScene(0, () => LoaderScene.Build(settings));
@@ -121,10 +126,15 @@ namespace WelmeVex.Host
             }
         }
 
-        /// <summary>Presses a UI button and calls its target, as its onClick would.</summary>
+        /// <summary>Presses a UI button and calls its target, as its onClick would, when the game shows its panel.</summary>
         public void Click(string name)
         {
             var button = Scene.Buttons[name];
+            if (!shown.TryGetValue(button.Panel, out bool panelShown) || !panelShown)
+            {
+                Print($"click {name}: not shown");
+                return;
+            }
             var data = new PointerEventData(EventSystem.current);
             button.Button.OnPointerDown(data);
             float pressed = button.Button.transform.localScale.x;

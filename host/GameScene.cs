@@ -47,6 +47,7 @@ namespace WelmeVex.Host
         {
             public BaseButton Button;
             public Action Target;
+            public string Panel;
         }
 
         public readonly Dictionary<string, UIButton> Buttons = new Dictionary<string, UIButton>();
@@ -458,12 +459,13 @@ namespace WelmeVex.Host
 
         Image Picture(string name, Transform parent, Vector2 position) => Ui(name, parent, new Vector2(0.5f, 0.5f), position, new Vector2(40f, 40f)).gameObject.AddComponent<Image>();
 
-        void AddButton(string name, Transform parent, Vector2 anchor, Vector2 position, Action target, bool blocks = false)
+        // A button on a panel: a click reaches it only while the panel's animator shows it.
+        void AddButton(string name, Transform parent, Vector2 anchor, Vector2 position, Action target, bool blocks = false, string panel = null)
         {
             var rect = Ui(name + "Button", parent, anchor, position, new Vector2(160f, 120f));
             rect.gameObject.AddComponent<Image>();
             if (blocks) rect.gameObject.tag = "UIBlock";
-            Buttons[name] = new UIButton { Button = rect.gameObject.AddComponent<BaseButton>(), Target = target };
+            Buttons[name] = new UIButton { Button = rect.gameObject.AddComponent<BaseButton>(), Target = target, Panel = panel ?? parent.name };
         }
 
         // Three quest lines with their ticks and three stars, as the overlays show them.
@@ -566,7 +568,7 @@ namespace WelmeVex.Host
             AddButton("Continue", pausePanel, new Vector2(0.5f, 0f), new Vector2(0f, 120f), pause.Continue);
             AddButton("NextLanguage", pausePanel, new Vector2(1f, 0f), new Vector2(-80f, 120f), () => LocalizationManager.Instance.Next());
             AddButton("PreviousLanguage", pausePanel, new Vector2(0f, 0f), new Vector2(80f, 120f), () => LocalizationManager.Instance.Previous());
-            AddButton("Pause", canvas, new Vector2(1f, 1f), new Vector2(-90f, -70f), pause.Pause, blocks: true);
+            AddButton("Pause", canvas, new Vector2(1f, 1f), new Vector2(-90f, -70f), pause.Pause, blocks: true, panel: "GameLayer");
 
             Root("Orientation").AddComponent<OrientationTracker>();
         }

@@ -13,7 +13,7 @@ namespace WelmeVex.Tests
             var play = new Play(Play.TutorialsDone, null,
                 "1.0 move 960 540", "1.0 down", "1.1 up",
                 "1.5 move 1830 1010", "1.5 down", "1.6 up",
-                "2.0 key Escape", "2.0 key S", "2.2 click Retry").Run(2.5f);
+                "2.2 click Retry", "4.8 key Escape", "4.8 key S", "5 click Pause").Run(5.1f);
 
             Assert.True(play.Printed("event TouchTap at (960.0, 540.0)"));
             Assert.Single(play.Lines, line => line.Contains("event TouchStart"));
@@ -21,7 +21,8 @@ namespace WelmeVex.Tests
             Assert.True(play.Printed("event ButtonCancel"));
             Assert.False(play.Printed("event DevButtonShare"));
             Assert.True(play.Printed("event ButtonClick"));
-            Assert.True(play.Printed("click Retry (scale 1.05 -> 1.00)"));
+            Assert.True(play.Printed("click Retry: not shown"));
+            Assert.True(play.Printed("click Pause (scale 1.05 -> 1.00)"));
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using WelmeVex.Components.Managers;
 using WelmeVex.Data;
+using WelmeVex.Helpers.Enums;
 using Xunit;
 
 namespace WelmeVex.Tests
@@ -23,7 +24,9 @@ namespace WelmeVex.Tests
         {
             var play = new Play(Play.TutorialsDone, null, "1.5 key P", "2.5 key LeftBracket", "3.5 key P", "4 key O", "5.5 key S", "5.6 click Share");
             Application.platform = RuntimePlatform.WindowsPlayer;
-            play.Run(5.7f);
+            play.Run(5.5f);
+            EventManager.Global.Fire(EventNames.Ended, DefeatReason.Drown);
+            play.Run(0.2f);
 
             Assert.InRange(GameTime(play, "3.00") - GameTime(play, "2.00"), 0.005f, 0.03f);
             Assert.True(GameTime(play, "4.00") > GameTime(play, "3.00"));
@@ -58,14 +61,16 @@ namespace WelmeVex.Tests
         [Fact]
         public void AndroidActivatesPlayGamesAndSignedOutButtonsDoNothing()
         {
-            var play = new Play(Play.TutorialsDone, null, "1 click Leaderboard", "1.1 click Achievements");
+            var play = new Play(Play.TutorialsDone, null, "1.1 click Leaderboard", "1.2 click Achievements");
             Application.platform = RuntimePlatform.Android;
-            play.Run(1.2f);
+            play.Run(1f);
+            EventManager.Global.Fire(EventNames.Ended, DefeatReason.Drown);
+            play.Run(0.3f);
 
             Assert.True(play.Printed("PlayGamesPlatform activated"));
             Assert.Equal(2, play.Lines.Count(line => line.Contains("sign-in refused")));
             Assert.False(SocialManager.Instance.Authenticated);
-            Assert.True(play.Printed("click Achievements"));
+            Assert.True(play.Printed("click Achievements (scale"));
             Assert.False(play.Printed("Social: no"));
         }
     }
