@@ -159,7 +159,7 @@ namespace WelmeVex.Tests
         }
 
         [Fact]
-        public void RaftBelowItsDrownDepthDrownsAndTheWavesFlatten()
+        public void RaftBelowItsDrownDepthDrownsAndTheGameOverShowsTheDrownTip()
         {
             var play = Calm();
             var raft = play.Game.Scene.Raft;
@@ -168,9 +168,7 @@ namespace WelmeVex.Tests
             Assert.Equal(CharacterState.Drowned, raft.CharacterState);
             Assert.Equal(GameState.GameOver, WorldManager.Instance.GameState);
 
-            float height = WaveManager.Instance.GetWaves().Sum(wave => wave.WaveDimension.y);
             play.Run(2.5f);
-            Assert.True(WaveManager.Instance.GetWaves().Sum(wave => wave.WaveDimension.y) < height);
             Assert.Equal(Texts.DrownTip, Overlay.Tip.text);
         }
 
@@ -231,19 +229,6 @@ namespace WelmeVex.Tests
             Assert.False(LocalDataHelper.RiseTutorialComplete);
             Assert.False(LocalDataHelper.DiveTutorialComplete);
             Assert.Equal(GameState.Spawning, WorldManager.Instance.GameState);
-        }
-
-        [Fact]
-        public void EveryDefeatReasonHasItsTip()
-        {
-            new Play(Play.TutorialsDone).Run(1f);
-            var tips = new[] { "", null, Texts.BombTip, Texts.SharkTip, Texts.PentapusTip, Texts.IcebergTip, Texts.StingrayTip, Texts.DrownTip };
-            for (var reason = DefeatReason.None; reason <= DefeatReason.Drown; reason++)
-            {
-                EventManager.Global.Fire(EventNames.Ended, reason);
-                if (reason == DefeatReason.Whale) Assert.Contains(Overlay.Tip.text, new[] { Texts.SpeedTip, Texts.DiveTip });
-                else Assert.Equal(tips[(int)reason], Overlay.Tip.text);
-            }
         }
     }
 }

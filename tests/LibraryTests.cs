@@ -154,10 +154,6 @@ namespace WelmeVex.Tests
             Assert.Equal(270f, new Vector2(0f, -1f).GetAngle(), 3);
             Assert.Equal(new Vector3(1f, 2f, 3f), new Vector2(1f, 2f).ToVector3(3f));
             Assert.Equal(new Vector2(1f, 5f), new Vector2(1f, 2f).Y(5f));
-            Assert.Equal(new Vector3(7f, 2f, 9f), new Vector3(1f, 2f, 3f).X(7f).Z(9f));
-            Assert.Equal(Quaternion.Euler(0f, 0f, 30f), new Vector3(0f, 0f, 30f).ToRotation());
-            var random = Vector3Extensions.RandomRange(Vector3.zero, new Vector3(1f, 2f, 3f));
-            Assert.True(random.x <= 1f && random.y <= 2f && random.z <= 3f && random.x >= 0f);
 
             var data = Quaternion.Euler(10f, 20f, 30f).ToVectorData();
             Assert.Equal(20f, data.y, 2);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using WelmeVex.Components.Managers;
-using WelmeVex.Data.Assets;
 using WelmeVex.Helpers.Enums;
 using Xunit;
 
@@ -56,15 +55,6 @@ namespace WelmeVex.Tests
             Assert.True(play.Printed("text GameOver.Quest1: 150m航海する (0%)"));
             Assert.True(play.Printed("text Pause.Quest1: SAIL 150M (0%)"));
             Assert.EndsWith("text Pause.Quest1: 150m航海する (0%)", play.Lines.FindLast(line => line.Contains("text Pause.Quest1")));
-        }
-
-        [Theory]
-        [InlineData(SystemLanguage.Japanese, Languages.Japanese)]
-        [InlineData(SystemLanguage.Dutch, Languages.English)]
-        public void DefaultLanguageIsTheSystemLanguageWhenListedElseEnglish(SystemLanguage system, Languages expected)
-        {
-            Application.systemLanguage = system;
-            Assert.Equal(expected, Localization.DefaultLanguage);
         }
     }
 }

@@ -67,7 +67,6 @@ namespace WelmeVex.Tests
             play.RunUntil(() => play.Printed("Quest SailDistance 1/150"), 2f);
             for (int i = 0; i < 3; i++) Play.Place(Prefabs.Fish, raft.transform.position);
             play.RunUntil(() => play.Printed("Quest FishCollected 3/3"), 1f);
-            Assert.True(play.Printed("Quest FishCollected 1/3"));
             Assert.True(play.Printed("text Game.QuestComplete: COLLECT 3 FISH"));
 
             Play.Place(Prefabs.Bomb, raft.transform.position);

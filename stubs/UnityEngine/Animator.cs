@@ -50,8 +50,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => floats[name] = value;
 
-        public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
-
         public void SetTrigger(string name)
         {
             triggers[name] = true;

@@ -41,7 +41,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> previousKeys = new HashSet<KeyCode>();
         static readonly bool[] buttons = new bool[3];
         static readonly bool[] previousButtons = new bool[3];
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
@@ -56,9 +55,6 @@ namespace UnityEngine
         /// <summary>Stand-in only: the host presses or releases a mouse button.</summary>
         public static void SetMouseButton(int button, bool down) => buttons[button] = down;
 
-        /// <summary>Stand-in only: the host moves an axis (for one frame).</summary>
-        public static void SetAxis(string axis, float value) => axes[axis] = value;
-
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !previousKeys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !keys.Contains(key) && previousKeys.Contains(key);
@@ -67,7 +63,8 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => buttons[button] && !previousButtons[button];
         public static bool GetMouseButtonUp(int button) => !buttons[button] && previousButtons[button];
 
-        public static float GetAxis(string axis) => axes.TryGetValue(axis, out float value) ? value : 0f;
+        // The host moves no axis (no scroll wheel): every axis rests at 0.
+        public static float GetAxis(string axis) => 0f;
 
         public static bool GetButtonDown(string button)
         {
@@ -79,7 +76,6 @@ namespace UnityEngine
             previousKeys.Clear();
             previousKeys.UnionWith(keys);
             Array.Copy(buttons, previousButtons, buttons.Length);
-            axes.Clear();
         }
 
         internal static void Reset()
@@ -88,7 +84,6 @@ namespace UnityEngine
             previousKeys.Clear();
             Array.Clear(buttons, 0, buttons.Length);
             Array.Clear(previousButtons, 0, previousButtons.Length);
-            axes.Clear();
             mousePosition = Vector3.zero;
             touches = new Touch[0];
         }

@@ -28,9 +28,6 @@ namespace UnityEngine
         /// <summary>Errors and exceptions logged by the game's scripts since the last reset.</summary>
         public static int Errors { get; internal set; }
 
-        /// <summary>Runs at the end of every frame, for the host to watch the game.</summary>
-        public static event Action FrameEnded;
-
         /// <summary>Forgets every object and returns time, input and settings to a new program's state.</summary>
         public static void Reset()
         {
@@ -44,7 +41,6 @@ namespace UnityEngine
             Physics.Reset();
             Animator.Reset();
             AudioSource.Reset();
-            ParticleSystem.Reset();
             UI.Text.Reset();
             PlayerPrefs.Reset();
             Resources.Reset();
@@ -52,7 +48,6 @@ namespace UnityEngine
             Social.Reset();
             Errors = 0;
             FixedStepCount = 0;
-            FrameEnded = null;
         }
 
         internal static void Register(GameObject go) => GameObjects.Add(go);
@@ -336,7 +331,6 @@ namespace UnityEngine
             SceneManagement.SceneManager.Advance(Time.unscaledDeltaTime);
             ResumeCoroutines(Coroutine.Phase.EndOfFrame);
             Input.EndFrame();
-            FrameEnded?.Invoke();
         }
 
         #endregion

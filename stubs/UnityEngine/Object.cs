@@ -70,7 +70,6 @@ namespace UnityEngine
         [NonSerialized] bool active = true;
 
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
 

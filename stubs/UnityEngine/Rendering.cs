@@ -160,9 +160,6 @@ namespace UnityEngine
         [NonSerialized] bool playing;
         [NonSerialized] int emitted;
 
-        /// <summary>Stand-in only: raised when a system starts to play, for the host to show.</summary>
-        public static event Action<ParticleSystem> Played;
-
         public MainModule main => new MainModule { system = this };
         public EmissionModule emission => new EmissionModule { system = this };
         public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule { system = this };
@@ -173,15 +170,12 @@ namespace UnityEngine
         {
             playing = true;
             foreach (var burst in bursts) emitted += burst.maxCount;
-            Played?.Invoke(this);
         }
 
         public void Stop() => playing = false;
         public bool IsAlive() => playing || emitted > 0;
         public void Clear() => emitted = 0;
         public void Emit(int count) => emitted += count;
-
-        internal static void Reset() => Played = null;
     }
 
     public enum TransparencySortMode
@@ -195,8 +189,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public int cullingMask = -1;
         public int eventMask = -1;
         public RenderTexture targetTexture;

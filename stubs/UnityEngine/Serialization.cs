@@ -127,7 +127,7 @@ namespace UnityEngine
 
         static void CreateObjects(GameObject original, Transform parent, Dictionary<Object, Object> map, List<GameObject> originals)
         {
-            var clone = new GameObject(original.name) { tag = original.tag, layer = original.layer };
+            var clone = new GameObject(original.name) { tag = original.tag };
             clone.SetActiveFlag(false);
             if (original.transform is RectTransform) clone.ReplaceTransform(new RectTransform());
             clone.transform.SetParent(parent, false);
