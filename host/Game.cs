@@ -66,9 +66,9 @@ namespace WelmeVex.Host
             Debug.Output = line => game.Print(line);
             UnityEngine.UI.Text.Changed += game.OnTextChanged;
             AudioSource.Played += game.OnSoundPlayed;
-            Animator.Changed += (animator, parameter, value) => game.Print($"animator {animator.name}: {parameter}{(value ? "" : " off")}");
             Animator.Changed += (animator, parameter, value) =>
             {
+                game.Print($"animator {animator.name}: {parameter}{(value ? "" : " off")}");
                 if (parameter == "Show" || parameter == "Hide") game.shown[animator.name] = parameter == "Show" && value;
             };
 
@@ -130,7 +130,7 @@ namespace WelmeVex.Host
         public void Click(string name)
         {
             var button = Scene.Buttons[name];
-            if (!shown.TryGetValue(button.Panel, out bool panelShown) || !panelShown)
+            if (!shown.GetValueOrDefault(button.Panel))
             {
                 Print($"click {name}: not shown");
                 return;
