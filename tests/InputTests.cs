@@ -26,6 +26,17 @@ namespace WelmeVex.Tests
         }
 
         [Fact]
+        public void ArrowKeyAndWheelEachZoomOnceOnDesktop()
+        {
+            var play = new Play(Play.TutorialsDone, null, "1.0 key UpArrow", "2.0 wheel -0.25", "3.0 wheel 0").Run(3.5f);
+
+            var zooms = play.Lines.FindAll(line => line.Contains("event TouchZoom"));
+            Assert.Equal(2, zooms.Count);
+            Assert.EndsWith($"zoom {-Screen.height * 0.02f:F1}", zooms[0]);
+            Assert.EndsWith($"zoom {200 * -0.25f:F1}", zooms[1]);
+        }
+
+        [Fact]
         public void MouseTellsTapFromHoldAndSwipe()
         {
             Bare.Reset();

@@ -41,6 +41,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> previousKeys = new HashSet<KeyCode>();
         static readonly bool[] buttons = new bool[3];
         static readonly bool[] previousButtons = new bool[3];
+        static float scrollWheel;
 
         public static Vector3 mousePosition { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
@@ -55,6 +56,9 @@ namespace UnityEngine
         /// <summary>Stand-in only: the host presses or releases a mouse button.</summary>
         public static void SetMouseButton(int button, bool down) => buttons[button] = down;
 
+        /// <summary>Stand-in only: the host turns the mouse wheel (for one frame).</summary>
+        public static void SetScrollWheel(float value) => scrollWheel = value;
+
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !previousKeys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !keys.Contains(key) && previousKeys.Contains(key);
@@ -63,8 +67,8 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => buttons[button] && !previousButtons[button];
         public static bool GetMouseButtonUp(int button) => !buttons[button] && previousButtons[button];
 
-        // The host moves no axis (no scroll wheel): every axis rests at 0.
-        public static float GetAxis(string axis) => 0f;
+        // Only the scroll wheel moves; every other axis rests at 0.
+        public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" ? scrollWheel : 0f;
 
         public static bool GetButtonDown(string button)
         {
@@ -76,6 +80,7 @@ namespace UnityEngine
             previousKeys.Clear();
             previousKeys.UnionWith(keys);
             Array.Copy(buttons, previousButtons, buttons.Length);
+            scrollWheel = 0f;
         }
 
         internal static void Reset()
@@ -84,6 +89,7 @@ namespace UnityEngine
             previousKeys.Clear();
             Array.Clear(buttons, 0, buttons.Length);
             Array.Clear(previousButtons, 0, previousButtons.Length);
+            scrollWheel = 0f;
             mousePosition = Vector3.zero;
             touches = new Touch[0];
         }

@@ -73,11 +73,13 @@ namespace WelmeVex.Gestures
             if (Input.GetKey(KeyCode.UpArrow))
             {
                 _zoomGestureData.ZoomDelta = -Screen.height * 0.02f;
+                return _zoomGestureData;
             }
 
             if (Input.GetKey(KeyCode.DownArrow))
             {
                 _zoomGestureData.ZoomDelta = Screen.height * 0.02f;
+                return _zoomGestureData;
             }
 
             if (Input.GetMouseButtonDown(1))
