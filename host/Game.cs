@@ -154,8 +154,8 @@ namespace WelmeVex.Host
                 reportRaftAt = Time.unscaledTime + 0.2f;
                 switch (line.Action)
                 {
-                    case "down": Input.SetMouseButton(line.Args.Length > 0 ? (int)line.Number(0) : 0, true); break;
-                    case "up": Input.SetMouseButton(line.Args.Length > 0 ? (int)line.Number(0) : 0, false); break;
+                    case "down":
+                    case "up": Input.SetMouseButton(line.Args.Length > 0 ? (int)line.Number(0) : 0, line.Action == "down"); break;
                     case "wheel": Input.SetScrollWheel(line.Number(0)); break;
                     case "move": Input.mousePosition = new Vector3(line.Number(0), line.Number(1), 0f); break;
                     case "key":
