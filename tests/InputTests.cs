@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using WelmeVex.Gestures;
 using WelmeVex.Host;
@@ -13,10 +14,12 @@ namespace WelmeVex.Tests
             var play = new Play(Play.TutorialsDone, null,
                 "1.0 move 960 540", "1.0 down", "1.1 up",
                 "1.5 move 1830 1010", "1.5 down", "1.6 up",
-                "2.2 click Retry", "4.8 key Escape", "4.8 key S", "5 click Pause").Run(5.1f);
+                "2.2 click Retry", "3.0 move 960 540", "3.0 down", "3.1 move 1800 1000", "3.2 up",
+                "4.8 key Escape", "4.8 key S", "5 click Pause").Run(5.1f);
 
             Assert.True(play.Printed("event TouchTap at (960.0, 540.0)"));
-            Assert.Single(play.Lines, line => line.Contains("event TouchStart"));
+            Assert.Equal(2, play.Lines.Count(line => line.Contains("event TouchStart")));
+            Assert.True(play.Printed("event TouchEnd at (1800.0, 1000.0)"));
             Assert.DoesNotContain(play.Lines, line => line.Contains("event") && line.Contains("1830.0"));
             Assert.True(play.Printed("event ButtonCancel"));
             Assert.False(play.Printed("event DevButtonShare"));
@@ -61,13 +64,14 @@ namespace WelmeVex.Tests
 
             Input.SetMouseButton(0, true);
             mouse.GetTouchStart();
-            Bare.Frames(1);
+            Bare.Frames(6);
             Input.mousePosition = new Vector3(160f, 100f, 0f);
             Assert.Equal(60f, mouse.GetTouchMove().SwipeDelta.x);
             Assert.Null(mouse.GetTapHold());
             Input.SetMouseButton(0, false);
             Assert.Null(mouse.GetTap());
             Assert.Equal(60f, mouse.GetSwipe(0f).SwipeDelta.x);
+            Assert.Equal(6 * Game.FrameTime, mouse.GetSwipe(0f).Duration, 3);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using WelmeVex.Components.World;
+using WelmeVex.Helpers;
 using WelmeVex.Helpers.Enums;
 using WelmeVex.Host;
 using Xunit;
@@ -93,12 +94,18 @@ namespace WelmeVex.Tests
         {
             var play = new Play(Play.TutorialsDone).RunUntilAlive().Run(1f);
             var camera = play.Game.Scene.Camera;
-            var raft = play.Game.Scene.Raft.transform;
+            var raft = play.Game.Scene.Raft;
             float cameraLow = camera.transform.position.y;
             Assert.Equal(60f * 9f / 16f, camera.fieldOfView, 1);
 
-            play.RunUntil(() => raft.position.y > 30f).Run(0.5f);
-            Assert.True(camera.transform.position.y > cameraLow + 15f);
+            // a raft held far above the water draws the camera up, at up to its chase speed (80 a second)
+            raft.Disable = true;
+            raft.transform.localPosition = raft.transform.localPosition.Y(400f);
+            play.Run(1.5f);
+            float rising = camera.transform.position.y;
+            Assert.True(rising > cameraLow + 15f);
+            play.Run(1f);
+            Assert.True(camera.transform.position.y > rising + 50f);
 
             Screen.SetResolution(1080, 1920, false);
             play.Run(0.2f);

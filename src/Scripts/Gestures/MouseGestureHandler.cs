@@ -108,10 +108,10 @@ namespace WelmeVex.Gestures
             if (Input.GetMouseButtonUp(0))
             {
                 Vector2 delta = (Vector2)Input.mousePosition - _touchStart.Position;
-                if (delta.magnitude > UIHelper.SwipeDistance)
+                if (delta.magnitude > (minDistance > 0f ? minDistance : UIHelper.SwipeDistance))
                 {
                     _swipeGestureData.SwipeDelta = delta;
-                    _swipeGestureData.Duration = Time.deltaTime;
+                    _swipeGestureData.Duration = Time.realtimeSinceStartup - _touchStart.Time;
 
                     return _swipeGestureData;
                 }

@@ -201,7 +201,7 @@ namespace WelmeVex.Gestures
 
         public override ZoomGestureData GetZoom()
         {
-            if (HasSecondTouch)
+            if (HasFirstTouch && HasSecondTouch)
             {
                 if (FirstTouch.phase == TouchPhase.Moved || SecondTouch.phase == TouchPhase.Moved)
                 {
@@ -221,10 +221,10 @@ namespace WelmeVex.Gestures
             {
                 if (FirstTouch.phase == TouchPhase.Ended && !_touchStart.Handled)
                 {
-                    if (FirstTouchTotalDeltaPosition.magnitude > UIHelper.SwipeDistance)
+                    if (FirstTouchTotalDeltaPosition.magnitude > (minDistance > 0f ? minDistance : UIHelper.SwipeDistance))
                     {
                         _swipeGestureData.SwipeDelta = FirstTouchTotalDeltaPosition;
-                        _swipeGestureData.Duration = FirstTouch.deltaTime;
+                        _swipeGestureData.Duration = FirstTouchTotalDeltaTime;
                         return _swipeGestureData;
                     }
                 }

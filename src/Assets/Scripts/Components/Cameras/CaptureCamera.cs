@@ -104,6 +104,9 @@ namespace WelmeVex.Components.Cameras
             byte[] bytes = texture.EncodeToPNG();
             
             File.WriteAllBytes(Application.persistentDataPath + "/" + DateTime.Now.Ticks + ".png", bytes);
+
+            Destroy(renderTexture);
+            Destroy(texture);
         }
 
         protected IEnumerator CaptureShareScreenshot()

@@ -95,7 +95,7 @@ namespace WelmeVex.Components.Cameras
                         return GameOverVelocity;
                     }
 
-                    return Acceleration;
+                    return MaxVelocity;
                 case GameState.Loading:
                     return IntroVelocity;
                 case GameState.Spawning:
@@ -112,7 +112,7 @@ namespace WelmeVex.Components.Cameras
                         return GameOverAcceleration;
                     }
 
-                    return MaxVelocity;
+                    return Acceleration;
                 case GameState.Loading:
                     return IntroAcceleration;
                 case GameState.Spawning:

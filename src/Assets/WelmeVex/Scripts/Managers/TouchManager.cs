@@ -118,7 +118,7 @@ namespace WelmeVex.Managers
 			}
 
             var touchEnd = this._gestureHandler.GetTouchEnd();
-            if (touchEnd != null && this.IsUIUnblocked(this._gestureHandler.GetTouchPosition()))
+            if (touchEnd != null && (this.hasTouchStart || this.IsUIUnblocked(this._gestureHandler.GetTouchPosition())))
             {
                 this.hasTouchStart = false;
                 EventManager.Global.Fire(EventType.Touch.TouchEnd, touchEnd);

@@ -70,6 +70,7 @@ namespace WelmeVex.Components.UI
           Animator.SetBool(StartedParameter, false);
           Animator.SetBool(ShowTapParameter, false);
           Animator.SetBool(ShowHoldParameter, false);
+          Animator.SetBool(ShowSwipeParameter, false);
           break;
       }
     }
