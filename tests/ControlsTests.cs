@@ -21,6 +21,14 @@ namespace WelmeVex.Tests
             Engine.Frame(Game.FrameTime);
         }
 
+        // Seed 41 brings a Mega wave first after the start, high enough to launch from.
+        static Play SailToAMegaWave()
+        {
+            var play = new Play(Play.TutorialsDone);
+            Random.seed = 41;
+            return play.RunUntilAlive();
+        }
+
         // Holds from when the next wave starts to lift the raft off the water until it floats.
         static Play HoldOnAWave(Play play)
         {
@@ -34,7 +42,7 @@ namespace WelmeVex.Tests
         [Fact]
         public void TapTiltsHoldFloatsPointerSteersAndSTogglesSlowMotion()
         {
-            var play = new Play(Play.TutorialsDone).RunUntilAlive();
+            var play = SailToAMegaWave();
             var raft = play.Game.Scene.Raft;
             play.RunUntil(() => raft.transform.localPosition.y < 2f).Run(0.5f);
             float level = raft.BodyAngle;
@@ -63,10 +71,18 @@ namespace WelmeVex.Tests
         [Fact]
         public void JumpBecomesAChainThatCompletesIntoThePoints()
         {
-            var play = HoldOnAWave(new Play(Play.TutorialsDone).RunUntilAlive());
+            var play = HoldOnAWave(SailToAMegaWave());
+            var raft = play.Game.Scene.Raft.transform;
+            ActionManager.Instance.JumpDistanceFactor = ActionManager.Instance.JumpClearanceFactor = 0f;
+            ActionManager.Instance.JumpHeightFactor = 1f; // the bonus is then the height the jump gained: at least what the raft rises from here
             play.RunUntil(() => play.Lines.Exists(line => line.EndsWith(" Jump")), 3f);
+            float start = raft.localPosition.y;
             Press(false);
+            play.RunUntil(() => play.Lines.Exists(line => line.EndsWith(" JumpEnd")), 5f);
+            float height = raft.localPosition.y - start;
             play.RunUntil(() => play.Printed("text Game.Chain(Clone): JUMP +"), 5f);
+            string jump = play.Lines.Find(line => line.Contains("text Game.Chain(Clone): JUMP +"));
+            Assert.True(int.Parse(jump.Substring(jump.LastIndexOf('+') + 1)) >= height);
             Assert.Equal(0f, GameLayer.Instance.SpiritPoints);
 
             play.Run(4f);
@@ -148,6 +164,13 @@ namespace WelmeVex.Tests
             Bare.Frames(31);
             Assert.Equal(1f, Time.timeScale, 3);
             Assert.Equal(0.02f, Time.fixedDeltaTime, 4);
+
+            // an instant change ends a tween still running
+            time.ToSlow(0.5f);
+            Bare.Frames(5);
+            time.ToNormal();
+            Bare.Frames(5);
+            Assert.Equal(1f, Time.timeScale, 3);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using WelmeVex.Components;
 using WelmeVex.Components.Managers;
@@ -9,12 +10,25 @@ namespace WelmeVex.Tests
 {
     public class EventsAndCoroutinesTests
     {
+        // A subscriber that leaves in the middle of the event it hears.
+        class Leaver : IEventSubscriber
+        {
+            public IList<int> SubscribedEvents { get; } = new List<int>();
+            public IList<int> GlobalSubscribedEvents { get; } = new List<int>();
+
+            public void OnEvent(int eventName, object data) => EventManager.Global.Unsubscribe(this);
+        }
+
         [Fact]
-        public void GlobalEventReachesSubscriberUntilItDeactivates()
+        public void GlobalEventReachesEachSubscriberUntilItLeaves()
         {
             Bare.Reset();
             Bare.Add<ComponentManager>("ComponentManager");
             Bare.Add<EventManager>("Events", e => e.IsGlobal = true);
+            var leaver = new Leaver();
+            EventManager.Global.Subscribe(leaver, EventNames.Played);
+            EventManager.Global.Subscribe(leaver, EventNames.Played);
+            Assert.Single(leaver.GlobalSubscribedEvents);
             var intro = Bare.Add<IntroLayer>("Intro", i => i.Animator = i.gameObject.AddComponent<Animator>());
 
             EventManager.Global.Fire(EventNames.Played);

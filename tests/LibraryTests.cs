@@ -53,6 +53,8 @@ namespace WelmeVex.Tests
             list.Clear();
             Assert.Equal(0, list.QLast());
             Assert.Empty(list);
+            var grown = new QList<int>(0) { 7 };
+            Assert.Equal(new[] { 7 }, grown);
 
             var deck = new List<int> { 0, 1, 2, 3, 4, 5 };
             Assert.Equal(new[] { 0, 4, 2, 3, 1, 5 }, deck.DeckShuffle());
@@ -172,6 +174,7 @@ namespace WelmeVex.Tests
             var ranges = new List<Vector2> { new Vector2(2f, 0f), new Vector2(1f, 1f), new Vector2(1f, 3f) };
             ranges.Sort(new InRangeComparer());
             Assert.Equal(new[] { new Vector2(1f, 3f), new Vector2(1f, 1f), new Vector2(2f, 0f) }, ranges);
+            Assert.Equal(0, new InRangeComparer().Compare(ranges[0], ranges[0]));
         }
 
         [Fact]

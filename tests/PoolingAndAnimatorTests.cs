@@ -39,8 +39,10 @@ namespace WelmeVex.Tests
             var second = manager.GetPooledComponent<KeyedPoolable>(key);
             Assert.NotSame(first, second);
 
+            second.transform.SetParent(first.transform, false);
             first.Deactivate();
             Assert.True(first.Pooled);
+            Assert.True(second.Pooled);
             Assert.False(first.gameObject.activeSelf);
             Assert.Same(first, manager.GetPooledComponent<KeyedPoolable>(key));
             Assert.True(first.gameObject.activeSelf);
@@ -121,9 +123,11 @@ namespace WelmeVex.Tests
             Assert.Equal(60f, euler.localEulerAngles.x, 1);
             Assert.True(waited);
 
+            turner.StartCoroutine(turner.DoSpin(Vector3.forward, 0f, 90f, 0f, 0.5f));
             Bare.Frames(60);
             float spun = animator.transform.localEulerAngles.y;
             Assert.InRange(spun, 131f, 140f);
+            Assert.InRange(turner.transform.localEulerAngles.z, 134f, 137f);
             Bare.Frames(20);
             Assert.Equal(spun, animator.transform.localEulerAngles.y);
         }

@@ -49,12 +49,16 @@ namespace WelmeVex.Tests
         }
 
         [Fact]
-        public void SignedOutGhostIsTheFirstBotJustAheadNotTheTopScore()
+        public void SignedOutGhostIsTheOwnTopScoreJustAheadElseTheFirstBot()
         {
             var prefs = "{\"Ints\":{\"WaveTutorialComplete\":1,\"RiseTutorialComplete\":1,\"DiveTutorialComplete\":1,\"TopScore\":120}}";
             new Play(prefs).Run(1f);
 
-            Assert.Equal("Kai", SocialManager.Instance.GetGhostData(100).PlayerName);
+            var own = SocialManager.Instance.GetGhostData(100);
+            Assert.True(own.IsMe);
+            Assert.Equal(120, own.Score);
+            Assert.Equal(LocalizationManager.Instance.CurrentLocalization.Me, own.PlayerName);
+            Assert.Equal("Kai", SocialManager.Instance.GetGhostData(130).PlayerName);
             Assert.Null(SocialManager.Instance.GetGhostData(145));
         }
 

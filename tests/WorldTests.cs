@@ -84,8 +84,7 @@ namespace WelmeVex.Tests
             Assert.True(leftmost.transform.position.x < x - 5f);
 
             // it passes the tracking range, goes back to the pool and is spawned again far ahead
-            play.Run(5f);
-            Assert.True(leftmost.gameObject.activeSelf);
+            play.RunUntil(() => !leftmost.gameObject.activeSelf, 10f).RunUntil(() => leftmost.gameObject.activeSelf, 10f);
             Assert.True(leftmost.transform.position.x > 200f);
         }
 

@@ -199,21 +199,21 @@ namespace UnityEngine
             }
         }
 
-        // Components of active objects only, as Unity's default.
-        public void GetComponentsInChildren<T>(List<T> results)
+        // Components of active objects only, unless inactive ones are asked for, as in Unity.
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
-            Collect(this, results);
+            Collect(this, includeInactive, results);
         }
 
-        static void Collect<T>(GameObject go, List<T> results)
+        static void Collect<T>(GameObject go, bool includeInactive, List<T> results)
         {
-            if (!go.activeInHierarchy) return;
+            if (!includeInactive && !go.activeInHierarchy) return;
             foreach (var component in go.components)
             {
                 if (component is T found) results.Add(found);
             }
-            foreach (var child in go.transformComponent.Children()) Collect(child.gameObject, results);
+            foreach (var child in go.transformComponent.Children()) Collect(child.gameObject, includeInactive, results);
         }
 
         // Calls a method by name on every script of this object, as animation events do.
@@ -250,7 +250,7 @@ namespace UnityEngine
         public bool CompareTag(string value) => owner.CompareTag(value);
         public T GetComponent<T>() => owner.GetComponent<T>();
         public void GetComponents<T>(List<T> results) => owner.GetComponents(results);
-        public void GetComponentsInChildren<T>(List<T> results) => owner.GetComponentsInChildren(results);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => owner.GetComponentsInChildren(includeInactive, results);
 
         // Called when the object leaves the hierarchy's active state or the component is removed.
         internal virtual void OnDeactivated() { }

@@ -13,7 +13,7 @@ namespace WelmeVex.Helpers
 			}
 			else if (a.x == b.x)
 			{
-				return a.y < b.y ? 1 : -1;
+				return b.y.CompareTo(a.y);
 			}
 			else
 			{

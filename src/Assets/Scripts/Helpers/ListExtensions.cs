@@ -210,7 +210,7 @@ public static class  ListExtensions {
     {
         var r = RandomExtensions.Below(list.Count);
         var i = list.QIndexOf(exclude);
-        if (r == i) r += r == 0 ? 1 : -1;
+        if (r == i && list.Count > 1) r += r == 0 ? 1 : -1;
         return list[r];
     }
 }

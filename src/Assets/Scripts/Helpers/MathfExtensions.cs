@@ -35,6 +35,7 @@ public static class MathfExtensions
     public static float DenormalizeAngle(float angle) {
         angle = angle % 360f;
         if (angle > 180) angle -= 360;
+        else if (angle < -180) angle += 360;
         return angle;
     }
 

@@ -50,7 +50,7 @@ public class QList<T> : IList<T>
     {
         if (_count == _items.Length)
         {
-            var newItems = new T[2 * _items.Length];
+            var newItems = new T[Math.Max(1, 2 * _items.Length)];
             for (int i = 0; i < _items.Length; i ++)
             {
                 newItems[i] = _items[i];
@@ -82,7 +82,7 @@ public class QList<T> : IList<T>
 
     public void Clear()
     {
-        for (int i = 0; i < _count - 1; i ++)
+        for (int i = 0; i < _count; i ++)
         {
             _items[i] = default(T) ;
         }

@@ -40,6 +40,10 @@ namespace WelmeVex.Components.Animators
                 
                 return false;
             }
+            else
+            {
+                this.Speed = this.EndSpeed;
+            }
 
             // still spinning
             this.Rotation += this.Axis * this.Speed * Time.deltaTime;

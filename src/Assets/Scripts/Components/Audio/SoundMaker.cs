@@ -53,6 +53,7 @@ namespace WelmeVex.Components.Audio
                 
                 if (options.Loop)
                 {
+                    Stop();
                     Loop = sound;
                     Loop.Loop(audio);
                 }

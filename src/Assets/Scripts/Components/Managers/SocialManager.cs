@@ -211,10 +211,11 @@ namespace WelmeVex.Components.Managers
 		public GhostData GetGhostData(long score)
 		{
 			long delta = LocalDataHelper.TopScore - score;
-			if (delta >= GhostMinScoreDelta && delta <= GhostMaxScoreDelta)
+			bool isMe = delta >= GhostMinScoreDelta && delta <= GhostMaxScoreDelta;
+			if (isMe)
 			{
 				CurrentGhostData.Score = LocalDataHelper.TopScore;
-				CurrentGhostData.PlayerName = GetPlayerName(LocalizationManager.Instance.CurrentLocalization.Me);
+				CurrentGhostData.PlayerName = GetPlayerName(Social.localUser.id);
 				CurrentGhostData.IsMe = true;
 			}
 
@@ -223,16 +224,19 @@ namespace WelmeVex.Components.Managers
 				for (var i = (DistanceLeaderboarId.scores.Length - 1); i >= 0; i--)
 				{
 					delta = DistanceLeaderboarId.scores[i].value - score;
-					if (delta >= GhostMinScoreDelta && delta <= GhostMaxScoreDelta)
+					string playerName = GetPlayerName(DistanceLeaderboarId.scores[i].userID);
+					if (delta >= GhostMinScoreDelta && delta <= GhostMaxScoreDelta && playerName != null)
 					{
 						CurrentGhostData.Score = DistanceLeaderboarId.scores[i].value;
-						CurrentGhostData.PlayerName = GetPlayerName(DistanceLeaderboarId.scores[i].userID);
+						CurrentGhostData.PlayerName = playerName;
 						CurrentGhostData.IsMe = false;
-						if (CurrentGhostData.PlayerName != null)
-							return CurrentGhostData;
+						return CurrentGhostData;
 					}
 				}
 			}
+
+			if (isMe)
+				return CurrentGhostData;
 			
 			for (var i = 0; i < GhostData.Count; i++)
 			{

@@ -437,7 +437,7 @@ namespace WelmeVex.Components.World {
         protected void SpawnStartingMountains(string key, Vector3 spawnPosition) {
             Vector3 position = spawnPosition + MountainStartRange * Vector3.left;
 
-            while(position.x < MountainSpawnPosition.x) {
+            while(position.x < spawnPosition.x) {
                 Mountain obj = ComponentManager.Instance.GetPooledComponent<Mountain>(PoolableKeyFactory.Get(key));
                 Bounds renderBounds = obj.Renderer.bounds;
                 Vector3 renderOffset = obj.transform.localPosition - renderBounds.center;

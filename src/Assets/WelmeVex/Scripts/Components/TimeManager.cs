@@ -59,17 +59,17 @@ namespace WelmeVex.Components
 
         public void ToSpeed(float speed, float duration = 0f)
         {
+            if (this.TweenSpeedCoroutine != null)
+            {
+                StopCoroutine(this.TweenSpeedCoroutine);
+            }
+
             if (duration == 0f)
             {
                 this.SetSpeed(speed);
             }
             else
             {
-                if (this.TweenSpeedCoroutine != null)
-                {
-                    StopCoroutine(this.TweenSpeedCoroutine);
-                }
-
                 this.TweenSpeedCoroutine = StartCoroutine(this.DoTweenSpeed(speed, duration));
             }
         }

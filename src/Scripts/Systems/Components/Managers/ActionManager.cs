@@ -265,7 +265,7 @@ namespace WelmeVex.Components.Managers
                         float distance = (action.Distance - lastAction.Distance);
                         float duration = action.CharacterHeight - lastAction.CharacterHeight;
                         float clearance = action.CharacterHeight - lastAction.WaveHeight;
-                        int bonus = Mathf.RoundToInt(distance * JumpDistanceFactor + distance * JumpHeightFactor + distance * JumpClearanceFactor);
+                        int bonus = Mathf.RoundToInt(distance * JumpDistanceFactor + duration * JumpHeightFactor + clearance * JumpClearanceFactor);
 
                         if (clearance > 2 && action.Peak > 2)
                         {

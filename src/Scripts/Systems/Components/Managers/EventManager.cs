@@ -110,7 +110,7 @@ namespace WelmeVex.Components.Managers
 
 			for (int i = 0; i < events.Length; ++i)
 			{
-				if (!SubscribedEvents.QContains(events[i]))
+				if (!subscribedEvents.QContains(events[i]))
 				{
 					AddSubscription(events[i], subscriber);
 					subscribedEvents.Add(events[i]);
@@ -134,9 +134,11 @@ namespace WelmeVex.Components.Managers
 			
 			if (subscribers != null)
 			{
-				for (int i = 0; i < subscribers.Events.Count; ++i)
+				IList<IEventSubscriber> events = subscribers.Events;
+
+				for (int i = 0; i < events.Count; ++i)
 				{
-					subscribers.Events[i].OnEvent (eventName, eventData);
+					events[i].OnEvent (eventName, eventData);
 				}
 			}
 		}

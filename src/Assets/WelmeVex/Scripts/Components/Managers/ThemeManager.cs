@@ -39,6 +39,7 @@ namespace WelmeVex.Components.Managers
         protected List<Components.World.Themeable> MountainCaps = new List<Components.World.Themeable>(20);
         protected int CurrentThemeIndex;
         protected ThemeAsset CurrentTheme;
+        protected Coroutine ShiftThemeCoroutine;
         #endregion
 
         #region Accessors
@@ -103,7 +104,12 @@ namespace WelmeVex.Components.Managers
             }
             else if (this.SharedTheme.Name != theme.Name)
             {
-                StartCoroutine(DoShiftTheme(theme));
+                if (this.ShiftThemeCoroutine != null)
+                {
+                    StopCoroutine(this.ShiftThemeCoroutine);
+                }
+
+                this.ShiftThemeCoroutine = StartCoroutine(DoShiftTheme(theme));
             }
         }
 

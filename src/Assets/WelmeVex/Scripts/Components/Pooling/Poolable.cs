@@ -113,7 +113,7 @@ namespace WelmeVex.Components.Pooling
         {
             this._poolableComponents.Clear();
 
-            this.GetComponentsInChildren<Poolable>(this._poolableComponents);
+            this.GetComponentsInChildren<Poolable>(true, this._poolableComponents);
 
             // Checked in case we called this from RecursiveDeactivate
             for (int i = 0; i < this._poolableComponents.Count; i++)

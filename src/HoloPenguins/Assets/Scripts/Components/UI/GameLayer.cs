@@ -169,7 +169,7 @@ namespace WelmeVex.Components.UI
 		/// <value>The score.</value>
 		public float Score 
 		{
-			get { return (Distance + Birds * PointsPerBird + Fish * PointsPerFish + SpiritPoints); }
+			get { return (Distance * ScorePerDistance + Birds * PointsPerBird + Fish * PointsPerFish + SpiritPoints); }
 		}
 
 		/// <summary>

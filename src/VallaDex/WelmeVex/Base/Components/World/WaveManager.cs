@@ -286,7 +286,7 @@ namespace WelmeVex.Components.World
                 float profile = Random.Range(0.45f, 0.55f);
 
                 WaveType waveType;
-                if (!LocalDataHelper.WaveTutorialComplete || !LocalDataHelper.RiseTutorialComplete)
+                if (!LocalDataHelper.WaveTutorialComplete)
                 {
                     waveType = WorldManager.Instance.CharacterVelocity < 40f ? WaveType.Glide : WaveType.Tsunami;
                 }

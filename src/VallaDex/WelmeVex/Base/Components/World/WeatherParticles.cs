@@ -29,8 +29,8 @@ namespace WelmeVex.Components.World
                 ParticleSystem.VelocityOverLifetimeModule module = Particles.velocityOverLifetime;
                 module.x = new ParticleSystem.MinMaxCurve
                 {
-                    constantMax = MinVelocity + velocity,
-                    constantMin = MaxVelocity + velocity
+                    constantMax = MaxVelocity + velocity,
+                    constantMin = MinVelocity + velocity
                 };
 
                 transform.localPosition = Vector3.Lerp(MinVelocityPosition, MaxVelocityPosition, (-velocity - WorldManager.Instance.Config.MinVelocity)/(WorldManager.Instance.Config.MaxVelocity - WorldManager.Instance.Config.MinVelocity));
