@@ -22,12 +22,7 @@ namespace WelmeVex.Tests
         }
 
         // Seed 41 brings a Mega wave first after the start, high enough to launch from.
-        static Play SailToAMegaWave()
-        {
-            var play = new Play(Play.TutorialsDone);
-            Random.seed = 41;
-            return play.RunUntilAlive();
-        }
+        static Play SailToAMegaWave() => new Play(41, Play.TutorialsDone).RunUntilAlive();
 
         // Holds from when the next wave starts to lift the raft off the water until it floats.
         static Play HoldOnAWave(Play play)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using WelmeVex.Components;
 using WelmeVex.Components.Pooling;
@@ -22,11 +23,16 @@ namespace WelmeVex.Tests
         public readonly Game Game;
         public readonly string Data;
 
-        public Play(string prefs = null, string data = null, params string[] script)
+        public Play(string prefs = null, string data = null, params string[] script) : this(new Options().Seed, prefs, data, script)
+        {
+        }
+
+        /// <summary>Starts with this random seed, as <c>--seed</c> does.</summary>
+        public Play(int seed, string prefs, string data = null, params string[] script)
         {
             Data = data ?? NewFolder();
             if (prefs != null) File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), prefs);
-            Game = Game.Start(new Options { DataFolder = Data }, Lines.Add);
+            Game = Game.Start(new Options { DataFolder = Data, Seed = seed }, Lines.Add);
             Game.Script = InputScript.Parse(script);
         }
 
@@ -69,6 +75,9 @@ namespace WelmeVex.Tests
         }
 
         public bool Printed(string text) => Lines.Exists(line => line.Contains(text));
+
+        /// <summary>The type of each wave, in the order they spawned.</summary>
+        public IEnumerable<string> WaveTypes() => Lines.Where(line => line.Contains("  wave ")).Select(line => line.Split(' ').SkipWhile(w => w != "wave").ElementAt(1));
     }
 
     /// <summary>

@@ -122,8 +122,7 @@ namespace WelmeVex.Tests
             play.RunUntilAlive().Run(17f);
             Assert.DoesNotContain(play.Lines, line => new[] { "spawn bomb", "spawn iceberg", "spawn shark" }.Any(line.Contains));
             // the rise tutorial's own waves: a launch wave, then swells
-            var waves = play.Lines.Where(line => line.Contains("  wave ")).Select(line => line.Split(' ').SkipWhile(w => w != "wave").ElementAt(1)).ToList();
-            Assert.Equal(new[] { "Start", "Tsunami", "Swell", "Swell" }, waves.Take(4));
+            Assert.Equal(new[] { "Start", "Tsunami", "Swell", "Swell" }, play.WaveTypes().Take(4));
 
             Deep(play);
             Waits(play, Texts.DiveRiseTutorial, 1f);

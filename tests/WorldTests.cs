@@ -55,7 +55,7 @@ namespace WelmeVex.Tests
         public void WavesComeFromTheConfigsFlowAndFlattenAfterAGameOver()
         {
             var play = new Play(Play.TutorialsDone).RunUntilAlive().Run(12f);
-            var types = play.Lines.Where(l => l.Contains("  wave ")).Select(l => l.Split(' ').SkipWhile(w => w != "wave").ElementAt(1)).Distinct().ToList();
+            var types = play.WaveTypes().Distinct().ToList();
             Assert.Contains("Start", types);
             Assert.True(types.Count >= 3);
             Assert.NotEqual(0f, WaveManager.Instance.Ocean.FlowOffset.x);
