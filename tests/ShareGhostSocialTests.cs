@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using WelmeVex.Components.Managers;
+using WelmeVex.Components.World;
 using WelmeVex.Data;
 using WelmeVex.Helpers.Enums;
 using Xunit;
@@ -60,6 +61,17 @@ namespace WelmeVex.Tests
             Assert.Equal(LocalizationManager.Instance.CurrentLocalization.Me, own.PlayerName);
             Assert.Equal("Kai", SocialManager.Instance.GetGhostData(130).PlayerName);
             Assert.Null(SocialManager.Instance.GetGhostData(145));
+        }
+
+        [Fact]
+        public void OwnGhostIsNotPassedDuringTheIntroOnlyByThePlayingRaft()
+        {
+            var prefs = "{\"Ints\":{\"WaveTutorialComplete\":1,\"RiseTutorialComplete\":1,\"DiveTutorialComplete\":1,\"TopScore\":34}}";
+            var play = new Play(3, prefs).RunUntil(() => WorldManager.Instance?.DistanceInMeters > 40).RunUntilAlive();
+            Assert.False(play.Printed("NEW TOP SCORE!"));
+
+            play.RunUntil(() => play.Printed("text rewardtext(Clone): NEW TOP SCORE!"), 10f);
+            Assert.True(play.Printed("animator GhostSailor: Crashed"));
         }
 
         [Fact]

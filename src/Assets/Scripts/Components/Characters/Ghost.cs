@@ -75,7 +75,7 @@ namespace WelmeVex.Components.Characters {
           break;
         }
         case CharacterState.Alive: {
-          if (WorldManager.Instance.DistanceInMeters > TargetScore) {
+          if (WorldManager.Instance.DistanceInMeters > TargetScore && WorldManager.Instance.Character.CharacterState == CharacterState.Alive) {
             var targetPosition = WaveManager.Instance.GetWaveOffsetAtAbsolutePosition(transform.localPosition);
             var dy = targetPosition.y - transform.localPosition.y;
             if (Mathf.Abs(dy) < 2f) {
