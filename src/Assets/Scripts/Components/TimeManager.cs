@@ -4,6 +4,7 @@ using System.Collections;
 
 using WelmeVex.Components.Audio;
 using WelmeVex.Components.Managers;
+using WelmeVex.Helpers.Enums;
 
 using UnityEngine;
 using UnityEngine.Audio;
@@ -30,7 +31,7 @@ namespace WelmeVex.Components
 
         protected Coroutine TweenSpeedCoroutine;
 
-        private static int[] EventTypes = new int[] { 11005 };
+        private static int[] EventTypes = new int[] { GameEvents.Defeat };
         #endregion
 
         #region Accessors

@@ -5,7 +5,7 @@ namespace WelmeVex.Helpers
     public static class Events
     {
         public const int GameOver = EventId.OnRestart;
-        public const int Collidable = EventTypes.CloseCall;
+        public const int Collidable = EventTypes.CollidableAvoided;
         public const int Collectable = EventType.CollectableCollected;
         public const int AspectChanged = EventNames.OrientationChanged;
         public const int LocaleChanged = 60001;

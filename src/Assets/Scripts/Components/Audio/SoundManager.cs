@@ -8,7 +8,7 @@ namespace WelmeVex.Components.Audio
     public class SoundManager : BaseComponent
     {
         static int[] EventTypes = {
-            (int)EventType.WorldVelocityUpdated
+            EventType.WorldVelocityUpdated
         };
 
         public static SoundManager Instance { get; private set; }
@@ -39,7 +39,7 @@ namespace WelmeVex.Components.Audio
         {
             switch (eventName)
             {
-                case (int)EventType.WorldVelocityUpdated:
+                case EventType.WorldVelocityUpdated:
                     SetMaxWorldLowpassFactor(1f);
                     SetWorldLowpassFactor(1f);
                     break;

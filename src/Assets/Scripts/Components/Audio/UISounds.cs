@@ -7,7 +7,7 @@ namespace WelmeVex.Components.Audio
     public class UISounds : SoundMaker
     {
         static int[] EventTypes = {
-            (int)EventType.ButtonPressed
+            EventType.ButtonPressed
         };
 
         public AudioClip Button;
@@ -21,7 +21,7 @@ namespace WelmeVex.Components.Audio
         {
             switch (eventName)
             {
-                case (int)EventType.ButtonPressed:
+                case EventType.ButtonPressed:
                     Play(Button, SoundMakerOptions.UI);
                     break;
             }

@@ -14,7 +14,7 @@ namespace WelmeVex.Components.Cameras
     {
             
         static int[] EventTypes = {
-            (int)EventType.CaptureScreenshot
+            EventType.CaptureScreenshot
         };
 
         public static CaptureCamera Instance { get; private set; }
@@ -36,7 +36,7 @@ namespace WelmeVex.Components.Cameras
         {
             switch (eventName)
             {
-                case (int)EventType.CaptureScreenshot:
+                case EventType.CaptureScreenshot:
                     StartCoroutine(CaptureScreenshot());
                     break;
             }

@@ -8,8 +8,8 @@ namespace WelmeVex.Components.Cameras
     public class MainCameraController : BaseCameraController
     {
         static int[] EventTypes = {
-            (int)EventType.ScreenAspectUpdated,
-            (int)EventType.ChangeResolution,
+            EventType.ScreenAspectUpdated,
+            EventType.ChangeResolution,
         };
 
         public List<Vector2> Resolutions;
@@ -59,10 +59,10 @@ namespace WelmeVex.Components.Cameras
         {
             switch(eventName)
             {
-                case (int)EventType.ScreenAspectUpdated:
+                case EventType.ScreenAspectUpdated:
                     SetZoom((float)data);
                     break;
-                case (int)EventType.ChangeResolution:
+                case EventType.ChangeResolution:
                     NextResolution();
                     break;
             }

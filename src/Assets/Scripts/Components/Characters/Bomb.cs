@@ -13,7 +13,7 @@ namespace WelmeVex.Components.Characters
     {
         static string AttackedParameter = "Attacked";
         static int[] EventTypes = {
-            (int)EventType.WorldSlowing
+            GameEvents.CollisionHit
         };
 
         public Animator Animator;
@@ -29,7 +29,7 @@ namespace WelmeVex.Components.Characters
         public override void OnEvent(int eventName, object data)
         {
             switch (eventName) {
-                case (int)EventType.WorldSlowing:
+                case GameEvents.CollisionHit:
                     Animator.SetBool(AttackedParameter, true);
                     SoundManager.Instance.SharedSoundMaker.Play(AttackSound, transform.localPosition, SoundMakerOptions.Default, AudioGroup);
                     break;

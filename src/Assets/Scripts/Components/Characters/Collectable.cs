@@ -14,7 +14,7 @@ namespace WelmeVex.Components.Characters
     public class Collectable : BaseComponent
     {
         static int[] EventTypes = {
-            (int)EventType.WorldSlowing
+            GameEvents.CollisionHit
         };
 
         public CollectableType CollectableType;
@@ -44,7 +44,7 @@ namespace WelmeVex.Components.Characters
         public override void OnEvent(int eventName, object data)
         {
             switch (eventName) {
-                case (int)EventType.WorldSlowing:
+                case GameEvents.CollisionHit:
                     if (!string.IsNullOrEmpty(ParticleKey)) {
                         ParticleAnimator particleAnimator = ComponentManager.Instance.GetPooledComponent<ParticleAnimator>(PoolableKeyFactory.Get(ParticleKey));
                         particleAnimator.transform.localPosition = transform.position;
@@ -71,7 +71,7 @@ namespace WelmeVex.Components.Characters
 
                     WorldManager.Instance.ModifyVelocity(Speed);
                     
-                    EventManager.Global.Fire((int)EventType.CollectableCollected, this);
+                    EventManager.Global.Fire(EventType.CollectableCollected, this);
                     SoundManager.Instance.SharedSoundMaker.Play(Sound, transform.localPosition, SoundMakerOptions.Default, AudioGroup);
 
                     Poolable.Deactivate();

@@ -50,7 +50,7 @@ public class Collidable : BaseComponent
 				{
 					if (this.FireAvoided && !this.DidFireAvoided)
 					{
-						EventManager.Global.Fire (20003, this);
+						EventManager.Global.Fire (EventTypes.CollidableAvoided, this);
 						this.DidFireAvoided = true;
 					}
 
@@ -59,7 +59,7 @@ public class Collidable : BaseComponent
 						if (this.MinDistance <= this.CloseCallDistance && this.CloseCallDistance > 0f && !this.WasCloseCall)
 						{
 							this.WasCloseCall = true;
-							EventManager.Global.Fire (20002, this.CollidableType);
+							EventManager.Global.Fire (EventTypes.CloseCall, this.CollidableType);
 						}
 					}
 				}

@@ -14,7 +14,7 @@ namespace WelmeVex.Components.Characters {
 
   public class Ghost : BaseComponent {
 
-    private static int[] EventTypes = new int[] { EventID.Collidible_On_Reset };
+    private static int[] EventTypes = new int[] { GameEvents.Respawn };
 
     public Floatable Floatable;
     public Animator SailorAnimator;
@@ -50,7 +50,7 @@ namespace WelmeVex.Components.Characters {
 
     public override void OnEvent(int eventName, object data) {
       switch (eventName) {
-        case EventID.Collidible_On_Reset: {
+        case GameEvents.Respawn: {
           if (Floatable.CharacterState == CharacterState.Alive) {
             Destroy();
           }

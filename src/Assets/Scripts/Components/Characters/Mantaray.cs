@@ -14,7 +14,7 @@ namespace WelmeVex.Components.Characters {
     public AudioMixerGroup AudioGroup;
 
     private static string AttackParameter = "Attack";
-    private static int[] EventTypes = new int[] { EventID.Environment_Cast_On };
+    private static int[] EventTypes = new int[] { GameEvents.CollisionHit };
 
     public override void SubscribeEvents() {
       base.SubscribeEvents();
@@ -23,7 +23,7 @@ namespace WelmeVex.Components.Characters {
 
     public override void OnEvent(int eventName, object data) {
       switch (eventName) {
-        case EventID.Environment_Cast_On: {
+        case GameEvents.CollisionHit: {
           Animator.SetTrigger(AttackParameter);
           SoundManager.Instance.SharedSoundMaker.Play(AttackSound, transform.localPosition, SoundMakerOptions.Default, AudioGroup);
           break;

@@ -18,7 +18,7 @@ namespace WelmeVex.Components.Characters {
     protected float Offset;
 
     static private string AttackParameter = "Attack";
-    static private int[] EventTypes = new int[] { EventID.Environment_Cast_On };
+    static private int[] EventTypes = new int[] { GameEvents.CollisionHit };
 
     public override void SubscribeEvents() {
       base.SubscribeEvents();
@@ -27,7 +27,7 @@ namespace WelmeVex.Components.Characters {
 
     public override void OnEvent(int eventName, object data) {
       switch (eventName) {
-        case EventID.Environment_Cast_On: {
+        case GameEvents.CollisionHit: {
           Animator.SetTrigger(AttackParameter);
           SoundManager.Instance.SharedSoundMaker.Play(AttackSound, transform.localPosition, SoundMakerOptions.Default, AudioGroup);
           break;

@@ -152,8 +152,8 @@ namespace WelmeVex.Components.Characters
         if (!DidDestroyCharacter) {
           StartCoroutine(WaitAndEmerge());
 
-          EventManager.Global.Fire(EventTypes.WhaleAvoided, CollidableType.Whale);
-          EventManager.Global.Fire(EventTypes.CloseCall, Collidable);
+          EventManager.Global.Fire(EventTypes.CloseCall, CollidableType.Whale);
+          EventManager.Global.Fire(EventTypes.CollidableAvoided, Collidable);
         }
       }
 

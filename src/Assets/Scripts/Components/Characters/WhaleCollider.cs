@@ -9,7 +9,7 @@ namespace WelmeVex.Components.Characters
     {
       //// Constants
       static int[] EventTypes = new[] {
-        global::WelmeVex.Helpers.Enums.EventTypes.CharacterHitWater
+        GameEvents.CollisionHit
       };
 
       //// Fields
@@ -33,7 +33,7 @@ namespace WelmeVex.Components.Characters
       public override void OnEvent(int eventName, object data)
       {
         switch(eventName) {
-          case global::WelmeVex.Helpers.Enums.EventTypes.CharacterHitWater:
+          case GameEvents.CollisionHit:
             Whale.OnCollided();
             break;
         }

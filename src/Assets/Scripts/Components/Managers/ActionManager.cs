@@ -13,7 +13,7 @@ namespace WelmeVex.Components.Managers
 {
     public class ActionManager : BaseComponent
     {
-        private static int[] EventTypes = new int[] { 11004, 11005 };
+        private static int[] EventTypes = new int[] { GameEvents.Respawn, GameEvents.Defeat };
 
         public bool Log;
         public float SinkDepth;
@@ -58,10 +58,10 @@ namespace WelmeVex.Components.Managers
         {
             switch (eventName)
             {
-                case 11004:
+                case GameEvents.Respawn:
                     CacheAllActions();
                     break;
-                case 11005:
+                case GameEvents.Defeat:
                     CompleteChain();
                     break;
             }
@@ -108,7 +108,7 @@ namespace WelmeVex.Components.Managers
                     {
                         GlideWaveClearing = false;
                         GameLayer.Instance.AddChain(LocalizationManager.Instance.CurrentLocalization.GlideOver + "20", 20);
-                        EventManager.Global.Fire(63002, new Quest() { Type = QuestType.GlideOver });
+                        EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.GlideOver });
                     }
                 }
                 else if (waveOffset.y > 0 && actualWaveHeight > 0 && positionOnWave < 0.1f)
@@ -126,7 +126,7 @@ namespace WelmeVex.Components.Managers
                     {
                         DiveWaveClearing = false;
                         GameLayer.Instance.AddChain(LocalizationManager.Instance.CurrentLocalization.DiveUnder + "20", 20);
-                        EventManager.Global.Fire(63002, new Quest() { Type = QuestType.DiveUnder });
+                        EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.DiveUnder });
                     }
                 }
                 else if (waveOffset.y > 0 && positionOnWave < 0.1f && characterPosition.y < 0)
@@ -270,7 +270,7 @@ namespace WelmeVex.Components.Managers
                         if (clearance > 2 && action.Peak > 2)
                         {
                             GameLayer.Instance.AddChain(LocalizationManager.Instance.CurrentLocalization.Jump + bonus, bonus);
-                            EventManager.Global.Fire(63002, new Quest() { Type = QuestType.WavesJumped });
+                            EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.WavesJumped });
                         }
                     }
                     break;
@@ -304,7 +304,7 @@ namespace WelmeVex.Components.Managers
                         float duration = (action.Time - lastAction.Time);
                         int bonus = Mathf.RoundToInt(GlideDistanceFactor * distance + GlideDurationFactor * duration);
                         GameLayer.Instance.UpdateActiveChain(LocalizationManager.Instance.CurrentLocalization.Glide + bonus, bonus);
-                        EventManager.Global.Fire(63002, new Quest() { Type = QuestType.GlideDistance, Amount = lastAction.Progress });
+                        EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.GlideDistance, Amount = lastAction.Progress });
                     }
                     break;
                 case ActionType.DiveStart:
@@ -337,7 +337,7 @@ namespace WelmeVex.Components.Managers
                         float peak = action.Peak;
                         int bonus = Mathf.RoundToInt(DiveDistanceFactor * distance + DiveDepthFactor * (peak - DiveDepth));
                         GameLayer.Instance.UpdateActiveChain(LocalizationManager.Instance.CurrentLocalization.Dive + bonus, bonus);
-                        EventManager.Global.Fire(63002, new Quest() { Type = QuestType.DiveDistance, Amount = (int)lastAction.Progress });
+                        EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.DiveDistance, Amount = (int)lastAction.Progress });
                     }
                     break;
                 case ActionType.SailWave:
@@ -359,32 +359,32 @@ namespace WelmeVex.Components.Managers
                                     if (action.PositionOnWave <= 0.35f)
                                     {
                                         GameLayer.Instance.AddChain(LocalizationManager.Instance.CurrentLocalization.GlideToWaveFront + "20", 20);
-                                        EventManager.Global.Fire(63002, new Quest() { Type = QuestType.AerialWaveCatch });
+                                        EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.AerialWaveCatch });
                                     }
                                     else if (action.PositionOnWave < 0.6f)
                                     {
                                         GameLayer.Instance.AddChain(LocalizationManager.Instance.CurrentLocalization.GlideToWaveTop + "20", 20);
-                                        EventManager.Global.Fire(63002, new Quest() { Type = QuestType.AerialWaveCatch });
+                                        EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.AerialWaveCatch });
                                     }
                                 }
                                 if (fastDropEnd && steadyWaveDropEnd && action.PositionOnWave >= 0.6f && action.PositionOnWave < 0.85f)
                                 {
                                     GameLayer.Instance.AddChain(LocalizationManager.Instance.CurrentLocalization.DropOnWave + "50", 50);
-                                    EventManager.Global.Fire(63002, new Quest() { Type = QuestType.AerialWaveDrop });
+                                    EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.AerialWaveDrop });
                                 }
                                 break;
                             case ActionType.JumpEnd:
                                 if (fastGlideEnd && steadyWaveGlideEnd && action.PositionOnWave > 0.65f && highWavePeak)
                                 {
                                     GameLayer.Instance.AddChain(LocalizationManager.Instance.CurrentLocalization.DropOnWave + "50", 50);
-                                    EventManager.Global.Fire(63002, new Quest() { Type = QuestType.AerialWaveDrop });
+                                    EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.AerialWaveDrop });
                                 }
                                 break;
                             case ActionType.DiveEnd:
                                 if (fastDiveEnd && steadyWaveDiveEnd && action.PositionOnWave < 0.4f)
                                 {
                                     GameLayer.Instance.AddChain(LocalizationManager.Instance.CurrentLocalization.DiveToWave + "50", 50);
-                                    EventManager.Global.Fire(63002, new Quest() { Type = QuestType.DiveWaveCatch });
+                                    EventManager.Global.Fire(Events.QuestAction, new Quest() { Type = QuestType.DiveWaveCatch });
                                 }
                                 break;
                         }

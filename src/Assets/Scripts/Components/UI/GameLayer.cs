@@ -132,7 +132,7 @@ namespace WelmeVex.Components.UI
 		private static int[] EventTypes = new int[] 
 		{
 			EventNames.Died, EventNames.Played, EventNames.Retried,
-			EventNames.Glided, EventNames.QuestComplete
+			EventNames.CloseCall, EventNames.QuestComplete
 		};
 
 		private const string ShowParameter = "Show";
@@ -225,7 +225,7 @@ namespace WelmeVex.Components.UI
 
 					break;
 
-				case EventNames.Glided:
+				case EventNames.CloseCall:
 
 					Instance.AddChain (LocalizationManager.Instance.CurrentLocalization.CloseCall + "30", 30);
 

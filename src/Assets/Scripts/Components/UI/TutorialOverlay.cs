@@ -10,7 +10,6 @@ using WelmeVex.Components.World.Config;
 using WelmeVex.Helpers;
 using Wait = WelmeVex.Helpers.Constants.Wait;
 using WelmeVex.Helpers.Enums;
-using EventType = WelmeVex.Helpers.Enums.EventType;
 
 namespace WelmeVex.Components.UI
 {
@@ -47,7 +46,7 @@ namespace WelmeVex.Components.UI
     private bool DiveDone;
     private bool RiseDone;
 
-    private static int[] EventTypes = new int[] { (int)EventType.LocalDataLoaded, (int)EventType.PauseEvent };
+    private static int[] EventTypes = new int[] { GameEvents.Respawn, GameEvents.Defeat };
     public override void SubscribeEvents()
     {
       EventManager.Global.Subscribe(this, EventTypes);
@@ -56,10 +55,10 @@ namespace WelmeVex.Components.UI
     {
       switch (eventName)
       {
-        case (int)EventType.LocalDataLoaded:
+        case GameEvents.Respawn:
           CheckTutorials();
           break;
-        case (int)EventType.PauseEvent:
+        case GameEvents.Defeat:
           if (TutorialCoroutine != null)
           {
             StopCoroutine(TutorialCoroutine);

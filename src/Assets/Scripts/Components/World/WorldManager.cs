@@ -107,7 +107,7 @@ namespace WelmeVex.Components.World {
         #endregion
 
         #region Events
-        private static int[] EventTypes = new int[] { EventId.OnContinue, 11005, EventId.OnDeath, EventId.OnCleanup, };
+        private static int[] EventTypes = new int[] { EventId.OnContinue, EventId.OnDeath, EventId.OnCleanup, };
         public override void SubscribeEvents() {
             base.SubscribeEvents();
 

@@ -20,15 +20,8 @@ namespace WelmeVex.Helpers.Enums
 
     public static class EventTypes
     {
-        public const int CharacterHitWater = GameEvents.CollisionHit;
-        public const int WhaleAvoided = 20002;
-        public const int CloseCall = 20003;
-    }
-
-    public static class EventID
-    {
-        public const int Collidible_On_Reset = EventId.OnContinue;
-        public const int Environment_Cast_On = GameEvents.CollisionHit;
+        public const int CloseCall = 20002;
+        public const int CollidableAvoided = 20003;
     }
 
     public static class EventNames
@@ -38,7 +31,7 @@ namespace WelmeVex.Helpers.Enums
         public const int Ended = EventId.OnCleanup;
         public const int Died = EventId.OnDeath;
         public const int Ended_ScreenShow = 11006;
-        public const int Glided = EventTypes.WhaleAvoided;
+        public const int CloseCall = EventTypes.CloseCall;
         public const int OrientationChanged = 40001;
         public const int QuestComplete = 63001;
         public const int SpiritPointsEarned = 63002;
@@ -46,9 +39,6 @@ namespace WelmeVex.Helpers.Enums
 
     public static class EventType
     {
-        public const int LocalDataLoaded = EventId.OnContinue;
-        public const int PauseEvent = EventId.OnDeath;
-        public const int WorldSlowing = GameEvents.CollisionHit;
         public const int CollectableCollected = 30001;
         public const int ScreenAspectUpdated = EventNames.OrientationChanged;
         public const int ChangeResolution = 40002;
