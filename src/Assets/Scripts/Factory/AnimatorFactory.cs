@@ -17,7 +17,7 @@ namespace WelmeVex.Factory
 
         public static T GetAnimator<T>(List<T> list) where T : IRunnable, System.Collections.IEnumerator, new ()
         {
-            T spin = default(T);
+            T animator = default(T);
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i].IsRunning && !list[i].IsExpired)
@@ -25,18 +25,18 @@ namespace WelmeVex.Factory
                     continue;
                 }
 
-                spin = list[i];
+                animator = list[i];
                 break;
             }
 
-            if (spin == null)
+            if (animator == null)
             {
-                spin = new T();
-                list.Add(spin);
+                animator = new T();
+                list.Add(animator);
             }
 
-            spin.Reset();
-            return spin;
+            animator.Reset();
+            return animator;
         }
 
         public static AnimateScale AnimateScale

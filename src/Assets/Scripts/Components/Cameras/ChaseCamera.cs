@@ -136,10 +136,10 @@ namespace WelmeVex.Components.Cameras
             }
 
             var dragDifference = target - CurrentDragOffset;
-            var dragTarget = vel * Time.fixedDeltaTime;
+            var dragStep = vel * Time.fixedDeltaTime;
 
-            if (dragDifference.magnitude > Mathf.Abs(dragTarget)) {
-                CurrentDragOffset += dragTarget * dragDifference.normalized;
+            if (dragDifference.magnitude > Mathf.Abs(dragStep)) {
+                CurrentDragOffset += dragStep * dragDifference.normalized;
             } else {
                 CurrentDragOffset = target;
             }

@@ -239,10 +239,10 @@ namespace WelmeVex.Components.Characters
             else
             {
                 State = FloatableState.Freefall;
-                var rotation = Mathf.Lerp(RotationConfig.MinAirRotationSpeed, RotationConfig.MaxAirRotationSpeed, transform.localPosition.y / RotationConfig.MaxAirRotationSpeedHeight);
+                var rotationSpeed = Mathf.Lerp(RotationConfig.MinAirRotationSpeed, RotationConfig.MaxAirRotationSpeed, transform.localPosition.y / RotationConfig.MaxAirRotationSpeedHeight);
                 if (transform.localPosition.y - centerPosition.y > 1f && BodyAngle > RotationConfig.MinBodyAngle)
                 {
-                    BodyAngle += -rotation * deltaTime;
+                    BodyAngle += -rotationSpeed * deltaTime;
                 }
             }
             BodyAngle = Mathf.Clamp(BodyAngle, RotationConfig.MinBodyAngle, RotationConfig.MaxBodyAngle);

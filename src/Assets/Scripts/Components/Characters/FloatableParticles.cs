@@ -31,13 +31,13 @@ namespace WelmeVex.Components.Characters
             particle.Play();
         }
 
-        public virtual void SpawnRippleParticles(Vector3 position, short particles)
+        public virtual void SpawnRippleParticles(Vector3 position, short particleCount)
         {
             if (string.IsNullOrEmpty(RippleParticleKey)) return;
 
             var particle = ComponentManager.Instance.GetPooledComponent<ParticleAnimator>(PoolableKeyFactory.Get(RippleParticleKey));
             particle.transform.localPosition = position;
-            bursts[0].minCount = bursts[0].maxCount = particles;
+            bursts[0].minCount = bursts[0].maxCount = particleCount;
             particle.Particles.emission.SetBursts(bursts);
             particle.Play();
         }

@@ -62,12 +62,12 @@ namespace WelmeVex.Components.Characters
         {
             var position = transform.localPosition.Y(AttackEndPosition.y);
             var firstDistance = (AttackStartPosition - position).magnitude;
-            var firstDelta = firstDistance / StartAttackVelocity;
+            var firstDuration = firstDistance / StartAttackVelocity;
             var secondDistance = (AttackEndPosition - AttackStartPosition).magnitude;
             var secondDuration = secondDistance / AttackVelocity;
-            var zDelta = (AttackEndPosition.z - AttackStartPosition.z) / secondDuration;
+            var zVelocity = (AttackEndPosition.z - AttackStartPosition.z) / secondDuration;
 
-            return firstDelta + (zPosition - AttackStartPosition.z) / zDelta;
+            return firstDuration + (zPosition - AttackStartPosition.z) / zVelocity;
         }
 
         public IEnumerator DoSpawn()

@@ -91,9 +91,9 @@ namespace WelmeVex.Components.Characters
 
         position = Vector3.Lerp(MinVelocityPosition, MaxVelocityPosition, (characterVelocity - ScaledMinVelocity) / (ScaledMaxVelocity - ScaledMinVelocity));
 
-        var iceburgOnScreen = !WorldManager.Instance.IcebergOnScreen();
+        var icebergOffScreen = !WorldManager.Instance.IcebergOnScreen();
 
-        if (!iceburgOnScreen) {
+        if (!icebergOffScreen) {
           position += AvoidIcebergOffset;
         }
 
@@ -106,7 +106,7 @@ namespace WelmeVex.Components.Characters
           transform.localPosition += distance * delta.normalized;
         }
 
-        if (iceburgOnScreen && !HasAttacked && characterVelocity <= ScaledMinVelocity) {
+        if (icebergOffScreen && !HasAttacked && characterVelocity <= ScaledMinVelocity) {
           if (WorldManager.Instance.Character.IsVulnerable()) {
             if (transform.localPosition.x > (MinVelocityPosition.x + MaxVelocityPosition.x) / 2f) {
               HasAttacked = true;

@@ -263,9 +263,9 @@ namespace WelmeVex.Components.Managers
                     if (lastAction.Type == ActionType.Jump)
                     {
                         float distance = (action.Distance - lastAction.Distance);
-                        float duration = action.CharacterHeight - lastAction.CharacterHeight;
+                        float heightGain = action.CharacterHeight - lastAction.CharacterHeight;
                         float clearance = action.CharacterHeight - lastAction.WaveHeight;
-                        int bonus = Mathf.RoundToInt(distance * JumpDistanceFactor + duration * JumpHeightFactor + clearance * JumpClearanceFactor);
+                        int bonus = Mathf.RoundToInt(distance * JumpDistanceFactor + heightGain * JumpHeightFactor + clearance * JumpClearanceFactor);
 
                         if (clearance > 2 && action.Peak > 2)
                         {

@@ -7,7 +7,7 @@ namespace WelmeVex.Components.Managers
 	internal class EventSubscriberList
 	{
 		private IList<IEventSubscriber> _subscribers;
-		private bool _eventsChanged;
+		private bool _subscribersChanged;
 		private IList<IEventSubscriber> _subscriberBuffer;
 
 		public EventSubscriberList ()
@@ -19,13 +19,13 @@ namespace WelmeVex.Components.Managers
 		public void Add(IEventSubscriber subscriber)
 		{
 			_subscribers.Add(subscriber);
-			_eventsChanged = true;
+			_subscribersChanged = true;
 		}
 
 		public void Remove(IEventSubscriber subscriber)
 		{
 			_subscribers.QRemove(subscriber);
-			_eventsChanged = true;
+			_subscribersChanged = true;
 		}
 
 		public bool Contains(IEventSubscriber subscriber)
@@ -33,11 +33,11 @@ namespace WelmeVex.Components.Managers
 			return _subscribers.QContains(subscriber);
 		}
 
-		public IList<IEventSubscriber> Events
+		public IList<IEventSubscriber> Subscribers
 		{
 			get
 			{
-				if (_eventsChanged || _subscriberBuffer.Count == 0)
+				if (_subscribersChanged || _subscriberBuffer.Count == 0)
 				{
 					_subscriberBuffer.Clear();
 
@@ -46,7 +46,7 @@ namespace WelmeVex.Components.Managers
 						_subscriberBuffer.Add(_subscribers[i]);
 					}
 
-					_eventsChanged = false;
+					_subscribersChanged = false;
 				}
 
 				return _subscriberBuffer;
@@ -134,7 +134,7 @@ namespace WelmeVex.Components.Managers
 			
 			if (subscribers != null)
 			{
-				IList<IEventSubscriber> events = subscribers.Events;
+				IList<IEventSubscriber> events = subscribers.Subscribers;
 
 				for (int i = 0; i < events.Count; ++i)
 				{

@@ -18,7 +18,7 @@ namespace WelmeVex.Components.Managers
 		public int GhostMaxScoreDelta;
 		public List<GhostData> GhostData;
 
-		protected ILeaderboard DistanceLeaderboarId;
+		protected ILeaderboard DistanceLeaderboard;
 		protected DateTime LeaderboardLoadedTime = DateTime.MinValue;
 		
 		public static SocialManager Instance { get; private set; }
@@ -69,10 +69,10 @@ namespace WelmeVex.Components.Managers
 		{
 			SetPlatform();
 
-			DistanceLeaderboarId = Social.CreateLeaderboard();
-			DistanceLeaderboarId.timeScope = TimeScope.AllTime;
-			DistanceLeaderboarId.userScope = UserScope.FriendsOnly;
-			DistanceLeaderboarId.id = DistanceLeaderboardId;
+			DistanceLeaderboard = Social.CreateLeaderboard();
+			DistanceLeaderboard.timeScope = TimeScope.AllTime;
+			DistanceLeaderboard.userScope = UserScope.FriendsOnly;
+			DistanceLeaderboard.id = DistanceLeaderboardId;
 
 			CurrentGhostData = new GhostData();
 		}
@@ -108,8 +108,8 @@ namespace WelmeVex.Components.Managers
 		
 		private void UpdateLocalScore()
 		{
-			if (DistanceLeaderboarId.localUserScore != null)
-				LocalDataHelper.FurthestDistance = Math.Max((int)DistanceLeaderboarId.localUserScore.value, LocalDataHelper.FurthestDistance);
+			if (DistanceLeaderboard.localUserScore != null)
+				LocalDataHelper.FurthestDistance = Math.Max((int)DistanceLeaderboard.localUserScore.value, LocalDataHelper.FurthestDistance);
 		}
 		
 		#region Authenticating
@@ -156,7 +156,7 @@ namespace WelmeVex.Components.Managers
 			if (DateTime.Now.Subtract(LeaderboardLoadedTime) > Constants.Social.LeaderboardReloadInterval)
 			{
 				LeaderboardLoadedTime = DateTime.Now;
-				DistanceLeaderboarId.LoadScores(OnDistanceScoresLoaded);
+				DistanceLeaderboard.LoadScores(OnDistanceScoresLoaded);
 			}
 			else
 			{
@@ -174,7 +174,7 @@ namespace WelmeVex.Components.Managers
 		
 		public void ReportScore()
 		{
-			if (Authenticated && DistanceLeaderboarId != null && DistanceLeaderboarId.localUserScore != null && LocalDataHelper.FurthestDistance > DistanceLeaderboarId.localUserScore.value)
+			if (Authenticated && DistanceLeaderboard != null && DistanceLeaderboard.localUserScore != null && LocalDataHelper.FurthestDistance > DistanceLeaderboard.localUserScore.value)
 				Social.ReportScore(LocalDataHelper.FurthestDistance, DistanceLeaderboardId, null);
 		}
 
@@ -219,15 +219,15 @@ namespace WelmeVex.Components.Managers
 				CurrentGhostData.IsMe = true;
 			}
 
-			if (Authenticated && Social.localUser != null && Social.localUser.friends != null && DistanceLeaderboarId.scores != null)
+			if (Authenticated && Social.localUser != null && Social.localUser.friends != null && DistanceLeaderboard.scores != null)
 			{
-				for (var i = (DistanceLeaderboarId.scores.Length - 1); i >= 0; i--)
+				for (var i = (DistanceLeaderboard.scores.Length - 1); i >= 0; i--)
 				{
-					delta = DistanceLeaderboarId.scores[i].value - score;
-					string playerName = GetPlayerName(DistanceLeaderboarId.scores[i].userID);
+					delta = DistanceLeaderboard.scores[i].value - score;
+					string playerName = GetPlayerName(DistanceLeaderboard.scores[i].userID);
 					if (delta >= GhostMinScoreDelta && delta <= GhostMaxScoreDelta && playerName != null)
 					{
-						CurrentGhostData.Score = DistanceLeaderboarId.scores[i].value;
+						CurrentGhostData.Score = DistanceLeaderboard.scores[i].value;
 						CurrentGhostData.PlayerName = playerName;
 						CurrentGhostData.IsMe = false;
 						return CurrentGhostData;

@@ -19,14 +19,14 @@ namespace WelmeVex.Components.UI
         #region Members
 
         protected Vector3 DefaultScale;
-        protected Vector3 HoverScale;
+        protected Vector3 PressedScale;
         #endregion
 
         #region Methods
         protected override void Awake()
         {
             this.DefaultScale = transform.localScale;
-            this.HoverScale = this.Scale * this.DefaultScale;
+            this.PressedScale = this.Scale * this.DefaultScale;
             base.Awake();
         }
 
@@ -38,7 +38,7 @@ namespace WelmeVex.Components.UI
         public void OnPointerDown(PointerEventData eventData)
         {
             EventManager.Global.Fire(EventType.Game.ButtonClick);
-            this.transform.localScale = this.HoverScale;
+            this.transform.localScale = this.PressedScale;
         }
 
         public void OnPointerUp(PointerEventData eventData)

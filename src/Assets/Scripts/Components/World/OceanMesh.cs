@@ -101,7 +101,7 @@ namespace WelmeVex.Components.World
 
         private void RenderVertices()
         {
-            bool triangleCount = Triangles.Count == 0;
+            bool buildTriangles = Triangles.Count == 0;
 
             int xCount = Mathf.RoundToInt(Config.Size.x / Config.VertexSpacing.x);
             int zCount = Mathf.RoundToInt(Config.Size.z / Config.VertexSpacing.z);
@@ -121,7 +121,7 @@ namespace WelmeVex.Components.World
                             Vertices.Add(VertexPoints[indexOffset + xIndex].AbsolutePoint);
                             Vertices.Add(VertexPoints[indexOffset + vertexCount + xIndex + 1].AbsolutePoint);
                             Vertices.Add(VertexPoints[indexOffset + vertexCount + xIndex].AbsolutePoint);
-                            if (triangleCount)
+                            if (buildTriangles)
                             {
                                 Triangles.Add(Vertices.Count - 1);
                                 Triangles.Add(Vertices.Count - 2);
@@ -133,7 +133,7 @@ namespace WelmeVex.Components.World
                                 Vertices.Add(VertexPoints[indexOffset + xIndex].AbsolutePoint);
                                 Vertices.Add(VertexPoints[indexOffset + xIndex + 1].AbsolutePoint);
                                 Vertices.Add(VertexPoints[indexOffset + vertexCount + xIndex + 1].AbsolutePoint);
-                                if (triangleCount)
+                                if (buildTriangles)
                                 {
                                     Triangles.Add(Vertices.Count - 1);
                                     Triangles.Add(Vertices.Count - 2);
@@ -146,7 +146,7 @@ namespace WelmeVex.Components.World
                             Vertices.Add(VertexPoints[indexOffset + xIndex].AbsolutePoint);
                             Vertices.Add(VertexPoints[indexOffset + xIndex + 1].AbsolutePoint);
                             Vertices.Add(VertexPoints[indexOffset + vertexCount + xIndex].AbsolutePoint);
-                            if (triangleCount)
+                            if (buildTriangles)
                             {
                                 Triangles.Add(Vertices.Count - 1);
                                 Triangles.Add(Vertices.Count - 2);
@@ -158,7 +158,7 @@ namespace WelmeVex.Components.World
                                 Vertices.Add(VertexPoints[indexOffset + xIndex].AbsolutePoint);
                                 Vertices.Add(VertexPoints[indexOffset + vertexCount + xIndex].AbsolutePoint);
                                 Vertices.Add(VertexPoints[indexOffset + vertexCount + xIndex - 1].AbsolutePoint);
-                                if (triangleCount)
+                                if (buildTriangles)
                                 {
                                     Triangles.Add(Vertices.Count - 1);
                                     Triangles.Add(Vertices.Count - 2);

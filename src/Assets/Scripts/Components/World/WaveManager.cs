@@ -88,7 +88,7 @@ namespace WelmeVex.Components.World
             }
         }
 
-        protected void CacheWaveConfig(WaveData wave)
+        protected void CacheWaveData(WaveData wave)
         {
             if (wave.Sound)
             {
@@ -205,7 +205,7 @@ namespace WelmeVex.Components.World
                 if (wave.WavePeakPosition.x + wave.WaveDimension.x * (1f - wave.WaveProfile) < -Ocean.Config.Size.x / 2f)
                 {
                     Waves.RemoveAt(index);
-                    CacheWaveConfig(wave);
+                    CacheWaveData(wave);
                     index--;
                 }
             }

@@ -103,7 +103,7 @@ namespace WelmeVex.Components.World {
         protected List<Poolable> TrackedObjects = new List<Poolable>(10);
 
         public List<WorldItemConfig> WorldSpawnConfigs;
-        private Dictionary<string,float> NextWorldItemInterval = new Dictionary<string, float>(5);
+        private Dictionary<string,float> NextWorldItem = new Dictionary<string, float>(5);
         #endregion
 
         #region Events
@@ -229,7 +229,7 @@ namespace WelmeVex.Components.World {
             SetNextBird();
             SetNextPentapus();
             SetNextIceberg();
-            NextWorldItemInterval.Clear();
+            NextWorldItem.Clear();
             Distance = StartingDistance;
         }
 
@@ -401,10 +401,10 @@ namespace WelmeVex.Components.World {
             while (true) {
                 for (int i = 0; i < WorldSpawnConfigs.Count; i++) {
                     WorldItemConfig config = WorldSpawnConfigs[i];
-                    if (!NextWorldItemInterval.ContainsKey(config.PoolableKey)) {
-                        NextWorldItemInterval[config.PoolableKey] = 0;
+                    if (!NextWorldItem.ContainsKey(config.PoolableKey)) {
+                        NextWorldItem[config.PoolableKey] = 0;
                     }
-                    float nextSpawn = NextWorldItemInterval[config.PoolableKey];
+                    float nextSpawn = NextWorldItem[config.PoolableKey];
 
                     if ((config.IntervalType == IntervalType.Time && Time.time >= nextSpawn) || (config.IntervalType == IntervalType.Space && Distance >= nextSpawn)) {
                         int count = Random.Range(config.MinCount, config.MaxCount);
@@ -422,11 +422,11 @@ namespace WelmeVex.Components.World {
                             positionOffset += Vector3.Lerp(config.MinSpacing, config.MaxSpacing, Random.value);
                         }
 
-                        float timeOffset = Random.Range(config.MinInterval, config.MaxInterval);
+                        float interval = Random.Range(config.MinInterval, config.MaxInterval);
                         if (config.IntervalType == IntervalType.Time) {
-                            NextWorldItemInterval[config.PoolableKey] = Time.time + timeOffset;
+                            NextWorldItem[config.PoolableKey] = Time.time + interval;
                         } else {
-                            NextWorldItemInterval[config.PoolableKey] = Distance + positionOffset.x + timeOffset;
+                            NextWorldItem[config.PoolableKey] = Distance + positionOffset.x + interval;
                         }
                     }
                 }

@@ -16,7 +16,7 @@ namespace Scripts.Fenvelia.Components.UI
 		/// </summary>
 		public LocalizationPack Localizations;
 		protected AsyncOperation LoadAsync;
-		protected bool Loaded, LoadComplete;
+		protected bool LoadStarted, LoadComplete;
 
 		/// <summary>
 		/// Awake this instance.
@@ -37,9 +37,9 @@ namespace Scripts.Fenvelia.Components.UI
 		protected void Update ()
 		{
 			// Wait until the application is no longer loading resources before starting the main Load coroutine.
-			if (!Loaded && !Application.isShowingSplashScreen)
+			if (!LoadStarted && !Application.isShowingSplashScreen)
 			{
-				Loaded = true;
+				LoadStarted = true;
 				StartCoroutine (Load ());
 			}
 
