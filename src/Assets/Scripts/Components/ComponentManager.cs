@@ -107,7 +107,7 @@ namespace WelmeVex.Components
         if (pooled == null) {
           var component = GetPoolable(poolableKey);
           if (component != null) {
-            var go = GameObject.Instantiate(component.gameObject) as GameObject;
+            var go = GameObject.Instantiate(component.gameObject);
             pooled = go.GetComponent<T>();
           }
         }

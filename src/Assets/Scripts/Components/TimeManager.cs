@@ -87,7 +87,7 @@ namespace WelmeVex.Components
 
         public void Pause()
         {
-            Instance.AudioMixer.SetFloat("WorldVolume", -80);
+            Instance.AudioMixer.SetFloat("WorldVolume", Helpers.Constants.Sound.MuteVolume);
 
             this.PauseMultiplier = 0f;
             this.SetSpeed(this.Speed);
@@ -95,7 +95,7 @@ namespace WelmeVex.Components
 
         public void Resume()
         {
-            Instance.AudioMixer.SetFloat("WorldVolume", 0);
+            Instance.AudioMixer.SetFloat("WorldVolume", Helpers.Constants.Sound.DefaultVolume);
 
             this.PauseMultiplier = 1f;
             this.SetSpeed(this.Speed);

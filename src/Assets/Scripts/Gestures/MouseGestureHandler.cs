@@ -88,7 +88,7 @@ namespace WelmeVex.Gestures
             }
             else if (Input.GetMouseButton(1))
             {
-                _zoomGestureData.ZoomDelta = (_previousRightMouse.y - Input.mousePosition.y) * 2;
+                _zoomGestureData.ZoomDelta = (_previousRightMouse.y - Input.mousePosition.y) * Constants.Camera.MouseZoomFactor;
                 _previousRightMouse = Input.mousePosition;
                 return _zoomGestureData;
             }
@@ -96,7 +96,7 @@ namespace WelmeVex.Gestures
             float scrollWheel = Input.GetAxis("Mouse ScrollWheel");
             if (scrollWheel != 0f)
             {
-                _zoomGestureData.ZoomDelta = 200 * scrollWheel;
+                _zoomGestureData.ZoomDelta = Constants.Camera.ScrollWheelZoomFactor * scrollWheel;
                 return _zoomGestureData;
             }
 
@@ -135,7 +135,7 @@ namespace WelmeVex.Gestures
             if (Input.GetMouseButtonUp(0))
             {
                 float mag = ((Vector2)Input.mousePosition - _touchStart.Position).magnitude;
-                if (mag < UIHelper.SwipeDistance && Time.realtimeSinceStartup - _touchStart.Time <= 0.25f)
+                if (mag < UIHelper.SwipeDistance && Time.realtimeSinceStartup - _touchStart.Time <= Constants.UI.MaxTapDuration)
                 {
                     _tap.Position = Input.mousePosition;
                     return _tap;
@@ -150,7 +150,7 @@ namespace WelmeVex.Gestures
             if (Input.GetMouseButton(0))
             {
                 float mag = ((Vector2)Input.mousePosition - _touchStart.Position).magnitude;
-                if (mag < UIHelper.SwipeDistance && Time.realtimeSinceStartup - _touchStart.Time > 0.25f)
+                if (mag < UIHelper.SwipeDistance && Time.realtimeSinceStartup - _touchStart.Time > Constants.UI.MaxTapDuration)
                 {
                     return _touchStart;
                 }

@@ -85,8 +85,8 @@ public static class UIHelper {
     public static float SwipeDistance {
         get {
             if (_swipeDistance == 0) {
-                _swipeDistance = 0.15f * Screen.dpi;
-                _swipeDistance = Mathf.Max(_swipeDistance, 15);
+                _swipeDistance = Constants.UI.SwipeDistanceInch * Screen.dpi;
+                _swipeDistance = Mathf.Max(_swipeDistance, Constants.UI.DefaultSwipeDistance);
             }
             return _swipeDistance;
         }
@@ -95,8 +95,8 @@ public static class UIHelper {
     public static float SkillSwipeDistance {
         get {
             if (_skillSwipeDistance == 0) {
-                _skillSwipeDistance = 0.15f * Screen.dpi;
-                _skillSwipeDistance = Mathf.Max(_skillSwipeDistance, 30);
+                _skillSwipeDistance = Constants.UI.SwipeDistanceInch * Screen.dpi;
+                _skillSwipeDistance = Mathf.Max(_skillSwipeDistance, Constants.UI.DefaultSkillSwipeDistance);
             }
             return _skillSwipeDistance;
         }

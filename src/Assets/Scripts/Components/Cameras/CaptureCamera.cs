@@ -113,12 +113,12 @@ namespace WelmeVex.Components.Cameras
         {
             yield return Wait.EndOfFrame;
 
-            Camera.main.cullingMask = Camera.main.cullingMask | (1 << 5);
+            Camera.main.cullingMask = Camera.main.cullingMask | (1 << Helpers.Constants.Layers.UI);
 
             Camera.main.targetTexture = RenderTexture;
             Camera.main.Render();
 
-            Camera.main.cullingMask = Camera.main.cullingMask ^ (1 << 5);
+            Camera.main.cullingMask = Camera.main.cullingMask ^ (1 << Helpers.Constants.Layers.UI);
 
             RenderTexture.active = null;
             Camera.main.targetTexture = null;

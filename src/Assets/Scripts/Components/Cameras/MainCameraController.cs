@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using WelmeVex.Components.Managers;
+using WelmeVex.Helpers;
 using WelmeVex.Helpers.Enums;
 using UnityEngine;
 
@@ -69,10 +70,9 @@ namespace WelmeVex.Components.Cameras
         }
 
         private void SetZoom(float aspect) {
-            float landscapeAspect = LandscapeAspect;
-            float slopeExtra = Mathf.Lerp(1.0f, 1.2f, (1.77778f - landscapeAspect) / (1.77778f - 1f));
+            float slopeExtra = Mathf.Lerp(1.0f, 1.2f, (Constants.UI.LandscapeAspect - LandscapeAspect) / (Constants.UI.LandscapeAspect - 1f));
 
-            float fov = Mathf.Lerp(PortraitFoV, LandscapeFoV, (aspect - 0.5625f) / (1.77778f - 0.5625f));
+            float fov = Mathf.Lerp(PortraitFoV, LandscapeFoV, (aspect - Constants.UI.PortraitAspect) / (Constants.UI.LandscapeAspect - Constants.UI.PortraitAspect));
             
             for (int i = 0; i < Cameras.Count; i++) {
                 Cameras[i].fieldOfView = fov * slopeExtra;

@@ -231,8 +231,7 @@ namespace WelmeVex.Components.Characters
                     }
                     else
                     {
-                        float rotation = RotationConfig.UnderWaterRotationSpeed;
-                        BodyAngle += rotation * deltaTime;
+                        BodyAngle += RotationConfig.UnderWaterRotationSpeed * deltaTime;
                     }
                 }
             }
@@ -426,8 +425,7 @@ namespace WelmeVex.Components.Characters
             if (transform.localPosition.y < centerPosition.y)
             {
                 float buoyancy = GetBuoyancy(deltaPosition);
-                float factor = BuoyancyFactor;
-                Velocity += buoyancy * factor * deltaTime;
+                Velocity += buoyancy * BuoyancyFactor * deltaTime;
                 Velocity = Mathf.Clamp(Velocity, -BuoyancyConfig.MaxWaterVelocity, BuoyancyConfig.MaxWaterVelocity);
             }
         }

@@ -217,7 +217,7 @@ namespace WelmeVex.Components.Managers
 
                 if (action != null)
                 {
-                    if ((object)action != (object)lastAction)
+                    if (action != lastAction)
                     {
                         action.Time = Time.time;
                         action.CharacterAngle = raft.BodyAngle;

@@ -59,7 +59,7 @@ namespace WelmeVex.Components.World
 
         while (time < next)
         {
-          time += 0.05f * 10f;
+          time += 0.5f;
 
           yield return Wait.Half;
         }

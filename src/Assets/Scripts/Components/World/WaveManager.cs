@@ -144,8 +144,7 @@ namespace WelmeVex.Components.World
             float zOffset = MathfExtensions.EaseInOut(1f, 0f, absDirectionZ / wave.WaveDimension.z, 0.5f, 2, 2);
             float xOffset = MathfExtensions.EaseInOut(1f, 0f, absDirectionX / (direction.x >= 0f ? waveFrontDistance : waveBackDistance), 0.5f, 2, 2);
 
-            Vector3 waveOffset = zOffset * xOffset * wave.WaveDimension.y * Vector3.up;
-            return waveOffset;
+            return zOffset * xOffset * wave.WaveDimension.y * Vector3.up;
         }
 
         public Vector3 GetWaveOffsetAtAbsolutePosition(Vector3 position, WaveData wave)
