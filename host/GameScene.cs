@@ -242,12 +242,12 @@ namespace WelmeVex.Host
             });
         }
 
-        WeatherParticles Weather(string name, Transform parent, Vector2 velocity)
+        WeatherParticles Weather(string name, Transform parent, Vector2 velocityRange)
         {
             var go = Child(name, parent);
             var particles = go.AddComponent<ParticleSystem>();
             var module = particles.velocityOverLifetime;
-            module.x = new ParticleSystem.MinMaxCurve { constantMin = velocity.x, constantMax = velocity.y };
+            module.x = new ParticleSystem.MinMaxCurve { constantMin = velocityRange.x, constantMax = velocityRange.y };
             return Set(go.AddComponent<WeatherParticles>(), w =>
             {
                 w.Particles = particles;

@@ -56,7 +56,7 @@ namespace WelmeVex.Host
                 r.Duration = 1.2f;
             });
 
-            var arc = Prefab(Arc, new Vector3(1f, 1f, 1f));
+            var arc = Prefab(Arc, Vector3.one);
             var arcRenderer = arc.AddComponent<MeshRenderer>();
             arcRenderer.sharedMaterial = Settings.Material("WelmeVex/Flat", "lightning", Color.white);
             Set(arc.AddComponent<LightningArc>(), a => { a.UniqueKey = Arc; a.Renderer = arcRenderer; });

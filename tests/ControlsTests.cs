@@ -12,7 +12,7 @@ using Xunit;
 
 namespace WelmeVex.Tests
 {
-    // Jobs 5, 6, 26: controls, action chains and style points, time.
+    // Controls, action chains and style points, time.
     public class ControlsTests
     {
         static void Press(bool down)

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace WelmeVex.Tests
 {
-    // Jobs 7-12, 14: collectables, hazards, whale, drowning, close calls, game over, retry.
+    // Collectables, hazards, whale, drowning, close calls, game over, retry.
     public class HazardTests
     {
         static Localization Texts => LocalizationManager.Instance.CurrentLocalization;
@@ -176,9 +176,9 @@ namespace WelmeVex.Tests
         public void HazardPassingNearGivesACloseCallAndCountsAsPassedOver()
         {
             var play = Calm(Prefs(2));
-            var raft = play.Game.Scene.Raft.transform.position;
-            Place(Prefabs.Bomb, raft + new Vector3(30f, -8.5f, 0f));
-            Place(Prefabs.Bomb, raft + new Vector3(30f, -30f, 0f));
+            var raftPosition = play.Game.Scene.Raft.transform.position;
+            Place(Prefabs.Bomb, raftPosition + new Vector3(30f, -8.5f, 0f));
+            Place(Prefabs.Bomb, raftPosition + new Vector3(30f, -30f, 0f));
             play.Run(3f);
 
             Assert.Single(play.Lines, line => line.Contains("text Game.Chain(Clone): " + Texts.CloseCall));

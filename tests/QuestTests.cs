@@ -12,7 +12,7 @@ using Xunit;
 
 namespace WelmeVex.Tests
 {
-    // Job 13: quests and levels, saved between runs.
+    // Quests and levels, saved between runs.
     public class QuestTests
     {
         // A hazard the raft has passed, with the nearest distance and height Collidable measured.

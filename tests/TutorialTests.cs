@@ -14,7 +14,7 @@ using Xunit;
 
 namespace WelmeVex.Tests
 {
-    // Job 15: the tutorial, as a new player meets it.
+    // The tutorial, as a new player meets it.
     public class TutorialTests
     {
         static Localization Texts => LocalizationManager.Instance.CurrentLocalization;

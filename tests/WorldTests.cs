@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WelmeVex.Tests
 {
-    // Jobs 1-4, 19, 21: loader, run start, sailing, waves, scenery, cameras.
+    // Loader, run start, sailing, waves, scenery, cameras.
     public class WorldTests
     {
         [Fact]

@@ -164,9 +164,9 @@ namespace UnityEngine
 namespace UnityEngine.Serialization
 {
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAs : Attribute
+    public sealed class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAs(string oldName) { this.oldName = oldName; }
+        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
 
         public string oldName { get; }
     }
