@@ -20,6 +20,9 @@ namespace WelmeVex.Tests
             return float.Parse(Regex.Match(status, @"game time ([\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>Saved progress with every tutorial done and this top score.</summary>
+        static string TopScore(int score) => Play.TutorialsDone.Replace("}}", ",\"TopScore\":" + score + "}}");
+
         [Fact]
         public void WindowsKeysPauseStepAndCaptureAndShareHandsTheImageToTheIntent()
         {
@@ -52,8 +55,7 @@ namespace WelmeVex.Tests
         [Fact]
         public void SignedOutGhostIsTheOwnTopScoreJustAheadElseTheFirstBot()
         {
-            var prefs = "{\"Ints\":{\"WaveTutorialComplete\":1,\"RiseTutorialComplete\":1,\"DiveTutorialComplete\":1,\"TopScore\":120}}";
-            new Play(prefs).Run(1f);
+            new Play(TopScore(120)).Run(1f);
 
             var own = SocialManager.Instance.GetGhostData(100);
             Assert.True(own.IsMe);
@@ -66,8 +68,7 @@ namespace WelmeVex.Tests
         [Fact]
         public void OwnGhostIsNotPassedDuringTheIntroOnlyByThePlayingRaft()
         {
-            var prefs = "{\"Ints\":{\"WaveTutorialComplete\":1,\"RiseTutorialComplete\":1,\"DiveTutorialComplete\":1,\"TopScore\":34}}";
-            var play = new Play(3, prefs).RunUntil(() => WorldManager.Instance?.DistanceInMeters > 40).RunUntilAlive();
+            var play = new Play(3, TopScore(34)).RunUntil(() => WorldManager.Instance?.DistanceInMeters > 40).RunUntilAlive();
             Assert.False(play.Printed("NEW TOP SCORE!"));
 
             play.RunUntil(() => play.Printed("text rewardtext(Clone): NEW TOP SCORE!"), 10f);
